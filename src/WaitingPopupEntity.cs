@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no behaviour; both Unity callbacks are empty.
+/// </summary>
+public class WaitingPopupEntity : MonoBehaviour {
+
+    void Start () {
+        
+    }
+
+    void Update () {
+
+    }
+}
