@@ -45,6 +45,16 @@ public class Defines
     public const float ACHIEVEMENT_GOLDEN_COUNT = 100f;
 
     /// <summary>
+    /// Achievement ids named by the game action that grants them.
+    /// </summary>
+    public class AchievementCode
+    {
+        public const int RESTART = (int)AchievementName.TIME_TRAVLER;
+        public const int THINKING = (int)AchievementName.GEARS;
+        public const int PERFECT_DEFENCE = (int)AchievementName.DARK_KNIGHT;
+    }
+
+    /// <summary>
     /// Cache for GetPlatform; empty means the platform has not been looked up yet.
     /// </summary>
     private static string platform = string.Empty;
