@@ -63,7 +63,9 @@ public class MainMenuUIEntityManager : BaseWidgetEntity
 				Me.instance.Load(initPacket.me);
 				GameInfo.instance.Initialize(initPacket.stage_list);
 
-				Login();
+				// Not Login() here: this runs inside NetworkRequestController.OnUpdate's loop over its
+				// queue, which a new request would change.
+				StartCoroutine(LoginNextFrame());
 				OpenEnterPanelIfNoName();
 			};
 			NetworkRequestController.instance.RequestInit(onInit);
@@ -83,6 +85,12 @@ public class MainMenuUIEntityManager : BaseWidgetEntity
 	{
 		yield return null;
 		PopupController.instance.Open("Quit Panel");
+	}
+
+	IEnumerator LoginNextFrame()
+	{
+		yield return null;
+		Login();
 	}
 
 	/// <summary>
