@@ -82,8 +82,9 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             GuiLabels.Clear();
             LatchInput();
-            RunHooks(InputHooks);
+            // Trigger contacts come first, as physics runs before the UI camera's input handling.
             TriggerStay();
+            RunHooks(InputHooks);
             StartNew();
             foreach (MonoBehaviour b in LiveBehaviours())
                 if (b.started && IsLive(b)) Call(b, "Update");
