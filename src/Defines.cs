@@ -241,7 +241,7 @@ public class Defines
 		int seconds = Mathf.FloorToInt((float)calculatedTime);
 		calculatedTime -= seconds;
 		
-		int rest = (int)((calculatedTime) * 100);
+		int rest = (int)(lap % 1000 / 10);
 		
 		return string.Format("{0:00}:{1:00}.{2:00}", minutes, seconds, rest);
 	}

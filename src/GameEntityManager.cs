@@ -394,6 +394,14 @@ public class GameEntityManager : BaseEntityManager {
 	}
 	private void PlaceBlockRandomly(List<RumiBlockEntityInfo> blockEntityInfoList) {
 		List<int> removeList = GetRandomPositionList(COLUMN*ROW);
+		// A reshuffle first takes every block off its slot and out of the sets of the last try.
+		for(int i=0;i<rumiBlockEntityList.Count;i++) {
+			if(rumiBlockEntityList[i].mSlot != null) {
+				rumiBlockEntityList[i].mSlot.mBlock = null;
+				RumiCursorEntity.instance.OnSlotSettingFree(rumiBlockEntityList[i].mSlot);
+			}
+			UnCheckSet(rumiBlockEntityList[i]);
+		}
 		// Block i takes info i, so both lists must be in the same order, and there can be no more
 		// blocks than cells.
 		for(int i=0;i<rumiBlockEntityList.Count;i++) {

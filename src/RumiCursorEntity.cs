@@ -573,7 +573,8 @@ public class RumiCursorEntity : MonoBehaviour {
 	public void OnPressRumiSlotEntityCallback(RumiSlotEntity slot, bool isDown) {
 		// for Drag & Drop
 		if(isDown == true) {
-			// pressed
+			// pressed: the set-drag time counts from here, not from the tweens of the last drop
+			mElapsedSincePressed = 0.0f;
 			GrabSet(slot);
 			wasPressed = 0;
 		}
