@@ -431,4 +431,39 @@ public class RuleTests
         Assert.Equal("20%", GameScene.Popup(Defines.ACHIEVEMENT_REWARD).GetComponentInChildren<UILabel>().text);
         Assert.Empty(Engine.Errors);
     }
+
+    // ---- sound and the colour lock ----
+    [Fact]
+    public void NamedSoundsPlayUnlessSoundIsOffAndProgrammableSoundsPlayTheirClip()
+    {
+        GameScene.Load("BEGINNER");
+        AudioSource Grab() => GameObject.Find("SoundController").GetComponents<AudioSource>().Single(a => a.clip.name == SoundName.GAME_GRABBLOCK);
+        RumiCursorEntity.instance.GrabSet(GameScene.Occupied()[0]);
+        Assert.True(Grab().isPlaying);
+
+        Engine.Run(1);
+        GameSystemInfo.instance.SetSoundEnable(false);
+        SoundController.instance.Play(SoundName.GAME_GRABBLOCK);
+        Assert.False(Grab().isPlaying);
+        GameSystemInfo.instance.SetSoundEnable(true);
+
+        ProgrammableSoundEntity sound = new GameObject("sound").AddComponent<ProgrammableSoundEntity>();
+        sound.SetClip(Resources.Load<AudioClip>("SOUND/" + SoundName.UI_APPLY));
+        sound.Play();
+        Assert.True(sound.IsPlaying());
+        Assert.Equal(SoundName.UI_APPLY, sound.soundSourceList[0].clip.name);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheTimerLabelKeepsItsColour()
+    {
+        GameScene.Load("BEGINNER");
+        UILabel label = GameObject.Find("labelTime").GetComponent<UILabel>();
+        Color locked = label.color;
+        label.color = new Color(1, 0, 0, 1);
+        Engine.Step();
+        Assert.Equal(locked, label.color);
+        Assert.Empty(Engine.Errors);
+    }
 }
