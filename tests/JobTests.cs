@@ -27,7 +27,7 @@ public class TitleJobs : Jobs
         using (var s = new Session(server.Url))
         {
             View v = s.Show();
-            Assert.Contains("labelLogo: Selrevo", v["Logo Selrevo UI"]);
+            Assert.Contains("labelLogo: Logo", v["Logo Selrevo UI"]);
             Assert.Contains("btnStart [disabled]", v["Title UI"]);
             v = s.Named("Lou").Show();
             Assert.False(v.Has("Logo Selrevo UI"));
@@ -53,7 +53,7 @@ public class TitleJobs : Jobs
         using (var s = new Session(server.Url, hostDll: Path.Combine(copy, "Host.dll")))
         {
             View v = s.Show();
-            Assert.Contains("labelLogo: Selrevo", v["Logo Selrevo UI"]);
+            Assert.Contains("labelLogo: Logo", v["Logo Selrevo UI"]);
             Assert.Contains("btnStart [disabled]", v["Title UI"]);
             v = s.Do("wait 1").Show();
             Assert.False(v.Has("Logo Selrevo UI"));
