@@ -26,6 +26,7 @@ static class GameScene
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "rummy-tests-" + Environment.ProcessId);
             Screen.SetResolution(1600, 900, false);
+            NetworkConnectionController.SERVER_HOST = "http://127.0.0.1:9/"; // never the address in the code
             SceneData.Register(Path.Combine(AppContext.BaseDirectory, "Scenes"));
             registered = true;
         }
