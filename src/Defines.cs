@@ -239,7 +239,6 @@ public class Defines
 		calculatedTime -= minutes * 60;
 		
 		int seconds = Mathf.FloorToInt((float)calculatedTime);
-		calculatedTime -= seconds;
 		
 		int rest = (int)(lap % 1000 / 10);
 		

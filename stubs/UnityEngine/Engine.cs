@@ -234,36 +234,23 @@ namespace UnityEngine
         // ---- lifecycle ----
         static bool IsLive(Component c) => !c.destroyed && c.live;
 
-        static List<MonoBehaviour> LiveBehaviours()
+        // Components of type T on objects active in hierarchy that pass keep.
+        static List<T> OnActiveObjects<T>(Func<T, bool> keep) where T : Component
         {
-            var list = new List<MonoBehaviour>();
+            var list = new List<T>();
             foreach (GameObject go in SceneObjects())
                 if (go.activeInHierarchy)
                     foreach (Component c in go.components)
-                        if (c is MonoBehaviour mb && mb.live) list.Add(mb);
+                        if (c is T t && keep(t)) list.Add(t);
             return list;
         }
+
+        static List<MonoBehaviour> LiveBehaviours() => OnActiveObjects<MonoBehaviour>(mb => mb.live);
 
         // Awoken behaviours on active objects, enabled or not (trigger messages reach both).
-        static List<MonoBehaviour> ActiveBehaviours()
-        {
-            var list = new List<MonoBehaviour>();
-            foreach (GameObject go in SceneObjects())
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.components)
-                        if (c is MonoBehaviour mb && mb.awoken) list.Add(mb);
-            return list;
-        }
+        static List<MonoBehaviour> ActiveBehaviours() => OnActiveObjects<MonoBehaviour>(mb => mb.awoken);
 
-        static List<BoxCollider> LiveColliders()
-        {
-            var list = new List<BoxCollider>();
-            foreach (GameObject go in SceneObjects())
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.components)
-                        if (c is BoxCollider b && b.enabled) list.Add(b);
-            return list;
-        }
+        static List<BoxCollider> LiveColliders() => OnActiveObjects<BoxCollider>(b => b.enabled);
 
         // Brings the lifecycle state of every component below go in line with activity/enabled:
         // Awake once when first active, OnEnable/OnDisable on changes; coroutines stop when inactive.
