@@ -4,7 +4,8 @@
 //
 // Settings (environment): RUMMY_SERVER_HOST (ranking server, overrides NetworkConnectionController.
 // SERVER_HOST), RUMMY_DATA_DIR (persistentDataPath, default ~/.rummy; Player.log is written there),
-// RUMMY_SEED (seed for UnityEngine.Random). Screen 1600x900, 30 frames a second.
+// RUMMY_SEED (seed for UnityEngine.Random), RUMMY_PLATFORM (Application.platform, a RuntimePlatform name
+// such as Android; default LinuxPlayer). Screen 1600x900, 30 frames a second.
 //
 // Commands:
 //   tap NAME        press and release at the centre of the collider of the active object NAME (a path
@@ -72,6 +73,8 @@ public static class Program
         if (!string.IsNullOrEmpty(seed)) UnityEngine.Random.InitState(int.Parse(seed));
         string host = Environment.GetEnvironmentVariable("RUMMY_SERVER_HOST");
         if (!string.IsNullOrEmpty(host)) NetworkConnectionController.SERVER_HOST = host.EndsWith("/") ? host : host + "/";
+        string platform = Environment.GetEnvironmentVariable("RUMMY_PLATFORM");
+        if (!string.IsNullOrEmpty(platform)) Engine.Platform = Enum.Parse<RuntimePlatform>(platform);
 
         SceneData.Register(Path.Combine(AppContext.BaseDirectory, "Scenes"));
         Application.LoadLevel("Title_Ad");

@@ -15,7 +15,6 @@ namespace HTTP
 		readonly Dictionary<string, string> values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
 		public void Set(string name, string value) { values[name] = value; }
-		public string Get(string name) { string v; return values.TryGetValue(name, out v) ? v : null; }
 		internal IEnumerable<KeyValuePair<string, string>> All { get { return values; } }
 	}
 

@@ -105,7 +105,7 @@ public sealed class Session : IDisposable
 
     public static string NewDataDir() => Directory.CreateTempSubdirectory("rummy").FullName;
 
-    public Session(string server, string dataDir = null, int seed = 1, string hostDll = null)
+    public Session(string server, string dataDir = null, int seed = 1, string hostDll = null, string platform = null)
     {
         DataDir = dataDir ?? NewDataDir();
         var psi = new ProcessStartInfo("dotnet", "\"" + (hostDll ?? Path.Combine(AppContext.BaseDirectory, "Host.dll")) + "\"")
@@ -113,6 +113,7 @@ public sealed class Session : IDisposable
         psi.Environment["RUMMY_DATA_DIR"] = DataDir;
         psi.Environment["RUMMY_SERVER_HOST"] = server;
         psi.Environment["RUMMY_SEED"] = seed.ToString();
+        if (platform != null) psi.Environment["RUMMY_PLATFORM"] = platform;
         process = Process.Start(psi);
         process.OutputDataReceived += (s, e) => { if (e.Data == null) lines.CompleteAdding(); else lines.Add(e.Data); };
         process.BeginOutputReadLine();

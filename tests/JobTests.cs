@@ -392,7 +392,7 @@ public class ResultJobs : Jobs
     {
         server.Player("r07-fast", "Fast", 1000);
         int Rank() => server.Rows().FindIndex(r => r.StartsWith("Sam ")) + 1;
-        using var s = new Session(server.Url);
+        using var s = new Session(server.Url, platform: "Android"); // a phone: the run is recorded and shared
         View v = s.Named("Sam").Play().Clear();
         string lap = v.Label("labelTime", "Result UI");
         Assert.Equal("Beginner", v.Label("tabDifficulty/labelDifficulty"));
@@ -406,8 +406,10 @@ public class ResultJobs : Jobs
         Assert.Equal(Rank() + " place", v.Label("rank/labelRank")); // from the server
         Assert.DoesNotContain("spriteRankArrow", v.Text);
         int first = Rank();
+        s.Do("tap Tutorial Result_Ad", "tap btnSocial", "wait 1").Show();
+        Assert.True((bool)JObject.Parse(File.ReadAllText(Path.Combine(s.DataDir, "Init.json")))["me"]["completedAchievementList"][32]);
         server.Player("r07-faster", "Faster", 2000);
-        v = s.Do("tap Tutorial Result_Ad", "tap btnRetry", "wait 3").Clear();
+        v = s.Do("tap btnRetry", "wait 3").Clear();
         Assert.Equal("2 plays", v.Label("tabClear/labelClear"));
         Assert.Equal(lap, v.Label("labelBefore"));
         Assert.Equal(first + 1, Rank());

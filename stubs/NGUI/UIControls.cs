@@ -54,7 +54,6 @@ public class UIToggle : MonoBehaviour
 
 public class UIGrid : MonoBehaviour
 {
-	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 
 	// Active children, sorted by name, one cellHeight apart downward from the grid's origin.

@@ -64,8 +64,6 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines) c.Stop();
             coroutines.Clear();
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }
@@ -75,7 +73,6 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
-        internal float resumeAt;
         internal int lastFrame = -1;
         internal bool done;
 
@@ -98,7 +95,6 @@ namespace UnityEngine
                 switch (waitFor)
                 {
                     case Coroutine c: return c.done;
-                    case WaitForSeconds _: return Time.time >= resumeAt;
                     case AsyncOperation op: return op.isDone;
                     default: return true;
                 }
@@ -126,25 +122,10 @@ namespace UnityEngine
                 object y = top.Current;
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
                 waitFor = y;
-                if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
                 return;
             }
             owner.coroutines.Remove(this);
             Engine.CoroutineDone(this);
         }
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
 }

@@ -24,6 +24,7 @@ namespace UnityEngine
         // Exceptions thrown by scripts (logged and swallowed, as the engine does).
         public static readonly List<Exception> Errors = new List<Exception>();
         public static bool QuitRequested;
+        public static RuntimePlatform Platform = RuntimePlatform.LinuxPlayer;
         public static string LoadedScene { get; private set; }
 
         static string persistentDataPath, deviceId;

@@ -1,5 +1,6 @@
-// Stand-in for Unity's engine (UnityEngine): blank animation clips of a fixed length, silent audio,
-// particle systems and box colliders. Engine advances animations and audio each frame.
+// Stand-in for Unity's engine (UnityEngine): blank animation clips of a fixed length, silent audio (each
+// clip that starts is logged), particle systems and box colliders. Engine advances animations and audio
+// each frame.
 using System;
 using System.Collections.Generic;
 
@@ -10,7 +11,6 @@ namespace UnityEngine
         public string name { get; internal set; }
         public float length { get; internal set; }
         public float time { get; set; }
-        public float speed { get; set; } = 1f;
         internal bool playing;
     }
 
@@ -66,7 +66,7 @@ namespace UnityEngine
             foreach (AnimationState s in states.Values)
             {
                 if (!s.playing) continue;
-                s.time += dt * s.speed;
+                s.time += dt;
                 if (s.time >= s.length) { s.playing = false; s.time = 0; }
             }
         }
@@ -93,6 +93,7 @@ namespace UnityEngine
             if (clip == null) return;
             position = 0;
             playing = true;
+            Debug.Log("[Sound] " + clip.name + (volume == 0 ? " muted" : ""));
         }
 
         public void Pause() { playing = false; }
@@ -121,15 +122,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-
-        public Bounds bounds
-        {
-            get
-            {
-                Rect2 r = WorldRect();
-                return new Bounds(r.center, r.size);
-            }
-        }
 
         internal virtual Rect2 WorldRect() => new Rect2(transform.position, Vector3.zero);
     }

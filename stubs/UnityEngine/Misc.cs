@@ -16,8 +16,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323
+        None = 0, Return = 13, Escape = 27
     }
 
     public static class Input
@@ -29,7 +28,6 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
 
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => keysDown.Contains(key);
         public static bool GetMouseButtonDown(int b) => b == 0 && buttonDown;
         public static bool GetMouseButtonUp(int b) => b == 0 && buttonUp;
         public static bool GetMouseButton(int b) => b == 0 && button;
@@ -55,9 +53,8 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform => Engine.Platform;
         public static string persistentDataPath => Engine.PersistentDataPath;
-        public static string loadedLevelName => Engine.LoadedScene;
         public static void OpenURL(string url) => Engine.OpenedUrls.Add(url);
         public static void Quit() => Engine.QuitRequested = true;
         public static void LoadLevel(string name) => Engine.RequestLoad(name);
@@ -121,7 +118,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Engine.LogWriter.WriteLine(message);
-        public static void LogWarning(object message) => Engine.LogWriter.WriteLine("Warning: " + message);
         public static void LogError(object message) => Engine.LogWriter.WriteLine("Error: " + message);
     }
 

@@ -62,8 +62,6 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 p) => position + Mul(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p) => Div(p - position, lossyScale);
 
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public Transform Find(string name)
