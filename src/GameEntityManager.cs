@@ -253,21 +253,21 @@ public class GameEntityManager : BaseEntityManager {
 		if (carry % 2 == 0) {
 			if (xIdx + carry > instance.COLUMN -1) {
 				carry++;
-				if (xIdx - carry < 0) {
+				if (xIdx - 1 < 0) {
 					return GetNearestEmpty(xIdx + carry/2, yIdx + vertCarry, isDownward);
 				}
 				
-				return GetNearestEmpty(xIdx - carry, yIdx, isDownward, carry);
+				return GetNearestEmpty(xIdx - 1, yIdx, isDownward, carry);
 			}
 			
 			return GetNearestEmpty(xIdx + carry, yIdx, isDownward, carry);
 		} else {
 			if (xIdx - carry < 0) {
 				carry++;
-				if (xIdx + carry > instance.COLUMN -1) {
-					return GetNearestEmpty(xIdx - carry/2, yIdx + vertCarry, isDownward);
+				if (xIdx + 1 > instance.COLUMN -1) {
+					return GetNearestEmpty(xIdx - carry/2 + 1, yIdx + vertCarry, isDownward);
 				}
-				return GetNearestEmpty(xIdx + carry, yIdx, isDownward, carry);
+				return GetNearestEmpty(xIdx + 1, yIdx, isDownward, carry);
 			}
 			
 			return GetNearestEmpty(xIdx - carry, yIdx, isDownward, carry);
@@ -385,7 +385,7 @@ public class GameEntityManager : BaseEntityManager {
 		for (int i=0;i<size;i++) answerList.Add(i);
 
 		for (int i=0;i<size;i++) {
-			int random = Random.Range(0, answerList.Count-1);
+			int random = Random.Range(0, answerList.Count);
 			removeList.Add(answerList[random]);
 			answerList.RemoveAt(random);
 		}
@@ -661,7 +661,7 @@ public class GameEntityManager : BaseEntityManager {
 	private int GetColorNotFromJoker(int yIdx, int start, int last) {
 		// when every block is joker (joker + joker)
 		// do nothing in this check : it will be checked in every rule (in this case there is no joker)
-		for (int i=start;i<last;i++) {
+		for (int i=start;i<=last;i++) {
 			if(!slotArray[i, yIdx].mBlock.IsJokerBlock()) {
 				return slotArray[i, yIdx].mBlock.GetColor();
 			}

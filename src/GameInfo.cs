@@ -192,7 +192,7 @@ public class GameInfo
     
     /// <summary>
     /// Returns 80 plus the first index whose cumulative exp exceeds totalExp, so the list must be
-    /// ascending. E.g. [100, 300, 600] with 350 gives 82.
+    /// ascending. E.g. [100, 300, 600] with 350 gives 82; 600 or more gives the last level, 82.
     /// </summary>
     public int GetIQ(long totalExp)
     {
@@ -204,7 +204,7 @@ public class GameInfo
                 return 80 + n;
             }
         }
-        return 80;
+        return 80 + expInfo.totalExp_list.Count - 1;
     }
     
     public void SetExpInfo(ExpInfo expInfo)

@@ -162,7 +162,6 @@ public class MainMenuUIEntityManager : BaseWidgetEntity
 				CommonLoadingController.instance.StartLoadingAnimation(eGAME_SCENE.Game_Ad);
 			}
 		};
-		// An empty param comes back when the back key closes the popup.
 		PopupController.instance.Open("Select Difficulty Panel", new PopupParam(), callback);
 	}
 

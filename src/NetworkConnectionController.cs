@@ -54,8 +54,9 @@ public class NetworkConnectionController
             yield break;
         }
         
-        // The retry counter restarts for every package.
-        this.tryCount = 0;
+        // The retry counter restarts for every package, and is its own, since packages sent
+        // in the same frame run side by side.
+        int tryCount = 0;
         while(tryCount < 3)
         {
             MyLogger.Yellow("host", SERVER_HOST + packetPackage.uri);

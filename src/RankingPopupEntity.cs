@@ -90,6 +90,9 @@ public class RankingPopupEntity : BasePopupEntity
     public int refreshUserCount;
     
     public bool isUpdate;
+
+    // Raised by Clear, so a reply to a request sent before it is dropped.
+    int clearCount;
     
     public List<RankUI> rankList;
     
@@ -211,8 +214,10 @@ public class RankingPopupEntity : BasePopupEntity
         rankAnimationEntity.gameObject.SetActive(false);
         loadingAnimationEntity.gameObject.SetActive(true);
 
+        int clearCountAtRequest = clearCount;
         PacketPackage.OnRecvCallback onRecvCallback;
         onRecvCallback = delegate(string error, PacketPackage packetPackage) {
+            if (clearCountAtRequest != clearCount) return;
             if (error == "OK")
             {
                 RankRecvPacket rankRecvPacket = packetPackage.recvPacket as RankRecvPacket;
@@ -292,8 +297,10 @@ public class RankingPopupEntity : BasePopupEntity
         rankAnimationEntity.gameObject.SetActive(false);
         loadingAnimationEntity.gameObject.SetActive(true);
         
+        int clearCountAtRequest = clearCount;
         PacketPackage.OnRecvCallback onRecvCallback;
         onRecvCallback = delegate(string error, PacketPackage packetPackage) {
+            if (clearCountAtRequest != clearCount) return;
             if (error == "OK")
             {
                 RankRecvPacket rankRecvPacket = packetPackage.recvPacket as RankRecvPacket;
@@ -474,6 +481,7 @@ public class RankingPopupEntity : BasePopupEntity
             Destroy(rankList[i].gameObject);
         }
         rankList.Clear();
+        clearCount++;
     }
 
     /// <summary>

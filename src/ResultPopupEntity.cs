@@ -217,6 +217,7 @@ public class ResultPopupEntity : BasePopupEntity
             MyLogger.Blue("Activate", "( probability : " + probability + ", adCount : " + adCount + " )");
             // Loading starts now. The ad is shown only after the bar animation finishes, in
             // OnMoveUpAnimationFinish.
+            if (interstitial != null) interstitial.Destroy();
             interstitial = new InterstitialAd("YOUR_ADMOB_INTERSTITIAL_AD_UNIT_ID");
             AdRequest request = new AdRequest.Builder().Build();
             interstitial.LoadAd(request);

@@ -56,7 +56,7 @@ public class ReviewPopupEntity : BasePopupEntity
         PopupController.instance.Close(popupName);
     }
 
-    protected void CloseByAndroidBack()
+    public override void CloseByAndroidBack()
     {
         OnExitClick(null);
     }

@@ -88,7 +88,7 @@ public class SelectDifficultyPopupEntity : BasePopupEntity
         Application.OpenURL("https://links.example/expert");
     }
 
-    public void CloseByAndroidBack()
+    public override void CloseByAndroidBack()
     {
         OnCloseClick(null);
     }

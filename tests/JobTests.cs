@@ -93,7 +93,11 @@ public class TitleJobs : Jobs
         using var s = new Session(server.Url);
         View v = s.Named().Do("tap btnStart", "wait 1").Show();
         Assert.Equal("00:00.00", v.Label("backgroundBeginner/labelBest"));
-        v = s.Do("tap btnExpert", "wait 1").Show();
+        v = s.Do("key Escape", "wait 1").Show(); // the back key closes it as exit does, with its sound
+        Assert.False(v.Has("Select Difficulty Panel"));
+        using (var log = new StreamReader(new FileStream(Path.Combine(s.DataDir, "Player.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            Assert.Contains("[Sound] UIClose", log.ReadToEnd());
+        v = s.Do("tap btnStart", "wait 1", "tap btnExpert", "wait 1").Show();
         Assert.True(v.Has("Select Difficulty Panel"));
         Assert.EndsWith("url: https://links.example/expert\n", s.Output.Split("scene:")[^2]);
         v = s.Do("tap btnExit", "wait 1").Show();
@@ -256,28 +260,30 @@ public class GameJobs : Jobs
     {
         using var s = new Session(server.Url);
         string[][] b = s.Named().Play().Show().Board;
-        Assert.Equal(("B4", "B5", "B6"), (b[0][13], b[4][1], b[1][10])); // the deal of seed 1
-        b = s.Do("press 1 4", "move 4 2", "release", "wait 0.2").Show().Board; // to an empty slot
-        Assert.Equal(("", "B5"), (b[4][1], b[2][4]));
-        b = s.Do("press 13 0", "move 4 2", "release", "wait 0.6").Show().Board; // onto a taken one
-        Assert.Equal(("", "B4", "B5", ""), (b[0][13], b[2][3], b[2][4], b[2][5]));
-        b = s.Do("press 10 1", "move 5 2", "release", "wait 0.2").Show().Board;
-        Assert.Equal("B4* B5* B6*", string.Join(" ", b[2].Skip(3).Take(3)));
-        b = s.Do("press 4 2", "wait 0.5", "move 9 0", "release", "wait 0.6").Show().Board; // held: the set
-        Assert.Equal("B4* B5* B6*", string.Join(" ", b[0].Skip(8).Take(3)));
+        Assert.Equal(("G3", "G5", "B5", "R5"), (b[1][0], b[1][10], b[3][4], b[4][2])); // the deal of seed 1
+        b = s.Do("press 10 1", "move -1 1", "release", "wait 0.6").Show().Board; // off the left edge: its row's nearest empty slot
+        Assert.Equal(("G3", "G5", ""), (b[1][0], b[1][1], b[1][2]));
+        b = s.Do("press 2 4", "move 4 2", "release", "wait 0.2").Show().Board; // to an empty slot
+        Assert.Equal(("", "R5"), (b[4][2], b[2][4]));
+        b = s.Do("press 1 1", "move 4 2", "release", "wait 0.6").Show().Board; // onto a taken one
+        Assert.Equal(("", "G5", "R5", ""), (b[1][1], b[2][3], b[2][4], b[2][5]));
+        b = s.Do("press 4 3", "move 5 2", "release", "wait 0.2").Show().Board;
+        Assert.Equal("G5* R5* B5*", string.Join(" ", b[2].Skip(3).Take(3)));
+        b = s.Do("press 4 2", "wait 0.5", "move 5 0", "release", "wait 0.6").Show().Board; // held: the set
+        Assert.Equal("G5* R5* B5*", string.Join(" ", b[0].Skip(4).Take(3)));
         Assert.Equal(",,", string.Join(",", b[2].Skip(3).Take(3)));
-        b = s.Do("press 9 0", "wait 0.5", "move 0 3", "release", "wait 0.6").Show().Board; // no room: back
-        Assert.Equal("B4* B5* B6*", string.Join(" ", b[0].Skip(8).Take(3)));
+        b = s.Do("press 5 0", "wait 0.5", "move 0 3", "release", "wait 0.6").Show().Board; // no room: back
+        Assert.Equal("G5* R5* B5*", string.Join(" ", b[0].Skip(4).Take(3)));
         Assert.Equal("", b[3][0]);
-        b = s.Do("press 9 0", "move 9 3", "release", "wait 0.2").Show().Board; // not held: one tile
-        Assert.Equal(("B4", "", "B6", "B5"), (b[0][8], b[0][9], b[0][10], b[3][9]));
+        b = s.Do("press 5 0", "move 5 3", "release", "wait 0.2").Show().Board; // not held: one tile
+        Assert.Equal(("G5", "", "B5", "R5"), (b[0][4], b[0][5], b[0][6], b[3][5]));
         s.End();
     }
 
     [Fact]
     public void Job06_SetsConnectAndAClearWithoutJokersStopsTheGame()
     {
-        using var s = new Session(server.Url, seed: 15); // a deal that needs no joker
+        using var s = new Session(server.Url, seed: 2); // a deal that needs no joker
         View v = s.Named().Play("btnAdvanced").Solve(jokers: false);
         Assert.Single(v.Tiles, "J");
         Assert.All(v.Tiles.Where(t => t != "J"), t => Assert.EndsWith("*", t));

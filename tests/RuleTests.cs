@@ -166,6 +166,8 @@ public class RuleTests
         Assert.Equal(81, g.GetIQ(100));
         Assert.Equal(82, g.GetIQ(230));
         Assert.Equal(200, g.GetIQ(229899));
+        Assert.Equal(200, g.GetIQ(229900)); // the table's end is the highest level
+        Assert.Equal(229900, g.GetLevelUpTotalExp(g.GetIQ(500000)));
         // iq / (lap * 1.5) * bonus^3 + bonus^2 with bonus 2, 4, 6
         Assert.Equal(28, new StageInfo("BEGINNER").GetEarnedExp(90, 20f));
         Assert.Equal(208, new StageInfo("ADVANCED").GetEarnedExp(90, 20f));
@@ -330,6 +332,33 @@ public class RuleTests
             drop.Stop();
             Assert.Equal(new[] { PacketPackage.ErrorCode.REQUEST_TIMEOUT }, timeouts);
             Assert.Equal(3, attempts);
+        }
+        finally { NetworkConnectionController.SERVER_HOST = saved; }
+    }
+
+    [Fact]
+    public void ARankingPageAskedForBeforeATabSwitchIsNotAddedToTheNewBoard()
+    {
+        GameScene.Load("BEGINNER");
+        string saved = NetworkConnectionController.SERVER_HOST;
+        // the beginner board, its next page, then the advanced board
+        string Rows(string prefix, int from) => "{\"myInfo\":{},\"rankingList\":[" + string.Join(",", Enumerable.Range(from, 20)
+            .Select(i => "{\"name\":\"" + prefix + i + "\",\"rank\":" + (i + 1) + ",\"lapTime\":1000,\"emblem\":54}")) + "]}";
+        using var server = new Server((path, n) => (200, n == 1 ? Rows("B", 0) : n == 2 ? Rows("B", 20) : Rows("A", 0)));
+        try
+        {
+            NetworkConnectionController.SERVER_HOST = server.Host;
+            PopupController.instance.Open("Rank Panel", new PopupParam { stageInfo = GameInfo.instance.GetStageInfo("BEGINNER") });
+            var rank = GameScene.Popup("Rank Panel").GetComponent<RankingPopupEntity>();
+            List<string> Names() => rank.rankList.Select(r => r.transform.FindChild("labelUserName").GetComponent<UILabel>().text).ToList();
+            Send(() => Names().Count == 20);
+            rank.OnDragFinished(); // the first drag arms the paging
+            rank.rankList[19].transform.parent.parent.localPosition = new Vector3(0, 2000, 0); // scrolled to the end
+            rank.OnDragFinished();
+            GameObject tab = rank.transform.FindChild("tabRankDifficulty/tabAdvanced").gameObject;
+            UIEventListener.Get(tab).onClick(tab); // in the same frame, before the page came
+            Send(() => server.Requests.Count == 3 && Names().Contains("A19"));
+            Assert.Equal(Enumerable.Range(0, 20).Select(i => "A" + i), Names());
         }
         finally { NetworkConnectionController.SERVER_HOST = saved; }
     }
