@@ -6,13 +6,10 @@ public class NetworkConnectionController
 #region variable 
 
     private const float TIME_OUT = 5.0f;
-    
-    private int tryCount;
 #endregion
     
     NetworkConnectionController()
     {
-        this.tryCount = 0;
     }
     
     static NetworkConnectionController _instance = new NetworkConnectionController();
