@@ -432,13 +432,16 @@ public class GameEntityManager : BaseEntityManager {
 		
 		// check if there is set.
 		bool isSetExist = false;
+		int start, end;
 		// Reshuffles the whole deal until no batch on the board forms a set, so play never starts
 		// with a ready-made set. The loop only ends once such a deal turns up.
 		while(true) {
 			isSetExist = false;
 			PlaceBlockRandomly(blockEntityInfoList);
 			for(int i=0;i<rumiBlockEntityList.Count;i++) {
-				if(UpdateSetStatus(rumiBlockEntityList[i].mSlot))
+				RumiSlotEntity slot = rumiBlockEntityList[i].mSlot;
+				// Only looks for a set: validating one here would sound, light and count it during the deal.
+				if(FindBatch(slot.y, out start, out end, slot.x) && (FindSameColorSet(slot.y, start, end) || FindSameNumberSet(slot.y, start, end)))
 					isSetExist = true;
 			}
 			if(!isSetExist) {
