@@ -27,7 +27,7 @@ public class AcceptPopupEntity : BasePopupEntity
 	}
 	
 	private void OnAcceptButton(GameObject go){
-		SoundController.instance.Play("buttonSoundApply");
+		SoundController.instance.Play(SoundName.UI_APPLY);
 		PopupController.instance.Close(popupName);
 	}
 }

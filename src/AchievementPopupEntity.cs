@@ -58,7 +58,7 @@ public class AchievementPopupEntity : BasePopupEntity {
 		// Bars are built once per popup instance and reused on every activation; only their text
 		// and visibility change.
 		for(int i=0;i< achievement_Size; i++){
-			GameObject achievementBar = Creater.Create("UI/Achievement/achievementBar");
+			GameObject achievementBar = Creater.Create(Defines.ACHIEVEMENTBAR_PATH);
 			achievementBar.transform.parent = barParent;
 			achievementBar.transform.localScale = Vector3.one;
 			achievementBar.SetActive(false);
@@ -206,7 +206,7 @@ public class AchievementPopupEntity : BasePopupEntity {
 
 	private void OnExitClick(GameObject btn)
 	{
-		SoundController.instance.Play("UIClose");
+		SoundController.instance.Play(SoundName.UI_CLOSE);
 		PopupController.instance.Close(popupName);
 	}
 	

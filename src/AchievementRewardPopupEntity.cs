@@ -38,7 +38,7 @@ public class AchievementRewardPopupEntity : BasePopupEntity
 	
 	private void OnExitClick(GameObject btn)
 	{
-		GameObject effect = Creater.Create("UI/Achievement/Achievement Reward Effect");
+		GameObject effect = Creater.Create(Defines.ACHIEVEMENT_REWARD_EFFECT);
 		
 		// Parented to the popup's parent so the effect keeps playing after this popup closes.
 		effect.transform.parent = transform.parent;

@@ -42,9 +42,9 @@ public class ChangeNamePopupEntity : BasePopupEntity
 	private void OnExitClick(GameObject btn)
 	{
 		// Marks a cancel. Apply instead passes a param that carries the new name.
-		popupParameter = new PopupParam("closed");
+		popupParameter = new PopupParam(Defines.POPUP_RESPONSE_CLOSE);
 		
-		SoundController.instance.Play("UIClose");
+		SoundController.instance.Play(SoundName.UI_CLOSE);
 		PopupController.instance.Close(popupName);
 	}
 	private void OnApplyClick(GameObject btn)
@@ -56,15 +56,15 @@ public class ChangeNamePopupEntity : BasePopupEntity
         // The popup stays open unless the server answers "OK". Only then are the local name and
         // the saved "Init" snapshot updated.
         PacketPackage.OnRecvCallback Response = delegate(string error, PacketPackage packetPackage) {
-			if( error == "OK" ) {
+			if( error == PacketPackage.ErrorCode.OK ) {
 				Me.instance.SetName(labelName.text);
 				
 				InitRecvPacket init = new InitRecvPacket();
 				init.me = Me.instance;
 				init.stage_list = GameInfo.instance.GetStageList();
-				DataSaver.instance.Save("Init", init);	
+				DataSaver.instance.Save(Protocol.Init, init);	
 				
-				SoundController.instance.Play("UIClose");
+				SoundController.instance.Play(SoundName.UI_CLOSE);
 				PopupController.instance.Close(popupName);
 			}
 		};

@@ -33,7 +33,7 @@ public class DataResetPopup : BasePopupEntity {
 		PacketPackage.OnRecvCallback cb 
 			= (string error, PacketPackage packetPackage) => {
 			// The server reply is only logged; the local reset below does not wait for it.
-			if(error == "OK") {
+			if(error == PacketPackage.ErrorCode.OK) {
 				RankResetRecvPacket pk = packetPackage.recvPacket as RankResetRecvPacket;
 			}
 			MyLogger.Yellow("RankResetSendPacket", error);
@@ -44,15 +44,15 @@ public class DataResetPopup : BasePopupEntity {
 		///////////////////////////
 		DataSaver.instance.ResetUserData();		
 		// The popup result tells the caller the reset went ahead.
-		response = "accepted";
+		response = Defines.POPUP_RESPONSE_ACCEPT;
 
-		SoundController.instance.Play("buttonSoundApply", true);
+		SoundController.instance.Play(SoundName.UI_APPLY, true);
 		PopupController.instance.Close(popupName);
 		///////////////////////////
 	}
 
 	void OnCancelButton(GameObject go) {
-		SoundController.instance.Play("buttonSoundApply", true);
+		SoundController.instance.Play(SoundName.UI_APPLY, true);
 		PopupController.instance.Close(popupName);
 	}
 

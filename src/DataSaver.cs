@@ -53,7 +53,7 @@ public class DataSaver
         InitRecvPacket init = new InitRecvPacket();
         init.me = Me.instance;
         init.stage_list = GameInfo.instance.GetStageList();
-        Save("Init", init);
+        Save(Protocol.Init, init);
     }
 
     /// <summary>

@@ -94,7 +94,7 @@ public class EnterPopupEntity : BasePopupEntity
 			// Disabled before closing so a second click cannot apply the name again.
 			btnCheck.isEnabled = false;
 			
-			popupParameter = new PopupParam("closed");
+			popupParameter = new PopupParam(Defines.POPUP_RESPONSE_CLOSE);
 			PopupController.instance.Close(popupName);
 		}
 	}

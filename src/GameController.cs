@@ -90,7 +90,7 @@ public class GameController : BaseController {
             StartCoroutine(PlayStartAnimation());
         }
 
-        SoundController.instance.Initialize("SOUND");
+        SoundController.instance.Initialize(SoundName.PATH);
 
     }
     IEnumerator PlayStartAnimation() {
@@ -168,7 +168,7 @@ public class GameController : BaseController {
         // place.
         switch (stage_id)
         {
-            case "BEGINNER" :
+            case Defines.GAME_LEVEL_BEGINNER :
                 totalBlockSize = 10;
                 runSize = 1;
                 groupSize = 2;
@@ -178,7 +178,7 @@ public class GameController : BaseController {
                 Restore(totalBlockSize, runSize, groupSize, jokerSize);
                 break;
 
-            case "ADVANCED" :
+            case Defines.GAME_LEVEL_ADVANCED :
                 totalBlockSize = 20;
                 // This gives 2 or 3 runs with 4 or 3 groups: six sets either way.
                 runSize = UnityEngine.Random.Range(2, 4); // >=2, <4
@@ -189,7 +189,7 @@ public class GameController : BaseController {
                 Restore(totalBlockSize, runSize, groupSize, jokerSize);
                 break;
 
-            case "EXPERT" :
+            case Defines.GAME_LEVEL_EXPERT :
                 totalBlockSize = 30;
                 runSize = 9;
                 MaxGroupSize = 4;
@@ -215,7 +215,7 @@ public class GameController : BaseController {
                         GameUIEntityManager.instance.Restart();}
             );
             
-            TutorialManager.instance.CreateTutorial( "UI/Tutorial/Tutorial In Game_Ad", OnTutorialFinish );
+            TutorialManager.instance.CreateTutorial( Defines.TUTORIAL_INGAME_PATH, OnTutorialFinish );
             // Blocks stay hidden until the tutorial's finish callback shows them and restarts the
             // UI.
             SetBlockVisibility(false);

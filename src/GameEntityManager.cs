@@ -133,7 +133,7 @@ public class GameEntityManager : BaseEntityManager {
 				string slotString = System.Convert.ToString(xSpace+j+i*this.COLUMN);
 				Transform slotTransform = parentSlot.transform.Find(slotString).GetComponent<Transform>();
 			
-				GameObject prefab = Loader.LoadPrefab("Prefabs/SlotCollider");
+				GameObject prefab = Loader.LoadPrefab(Defines.SLOT_LOAD_PATH);
 				GameObject obj = Creater.Clone(prefab);
 
 				// slotArray is indexed [column, row] throughout.
@@ -352,15 +352,15 @@ public class GameEntityManager : BaseEntityManager {
 		int color = block.color % 4;
 		// Prefab call for each block
 		if(block.isJoker) {
-			prefab = Loader.LoadPrefab("Prefabs/JokerBlock");
+			prefab = Loader.LoadPrefab(Defines.JOKER_LOAD_PATH);
 		} else if(color == 0) {
-			prefab = Loader.LoadPrefab("Prefabs/RedBlock");
+			prefab = Loader.LoadPrefab(Defines.RED_LOAD_PATH);
 		} else if(color == 1) {
-			prefab = Loader.LoadPrefab("Prefabs/GreenBlock");
+			prefab = Loader.LoadPrefab(Defines.GREEN_LOAD_PATH);
 		} else if(color == 2) {
-			prefab = Loader.LoadPrefab("Prefabs/BlueBlock");
+			prefab = Loader.LoadPrefab(Defines.BLUE_LOAD_PATH);
 		} else if(color == 3) {
-			prefab = Loader.LoadPrefab("Prefabs/BlackBlock");
+			prefab = Loader.LoadPrefab(Defines.BLACK_LOAD_PATH);
 		} else {
 			MyLogger.Red("DEBUG", "color value corrupted, check the initiation");
 		}
@@ -471,7 +471,7 @@ public class GameEntityManager : BaseEntityManager {
 		return false;
 	}
 	private void ValidateSet(int yIdx, int start, int end, List<RumiBlockEntity> setList) {
-		SoundController.instance.Play("blockConnected", true);
+		SoundController.instance.Play(SoundName.GAME_CONNECTEDBLOCK, true);
 
 		for (int i=start;i<=end;i++) {
 			RumiBlockEntity block = slotArray[i, yIdx].mBlock;

@@ -38,9 +38,9 @@ public class StageInfo
     {
         if(difficulty == null)   difficulty = this.stage_id;
         
-        if(difficulty == ("BEGINNER"))   return 0;
-        else if(difficulty == ("ADVANCED"))return 1;
-        else if(difficulty == ("EXPERT"))  return 2;
+        if(difficulty == Defines.GAME_LEVEL_BEGINNER)   return 0;
+        else if(difficulty == Defines.GAME_LEVEL_ADVANCED)return 1;
+        else if(difficulty == Defines.GAME_LEVEL_EXPERT)  return 2;
         return -1;
     }
     
@@ -56,9 +56,9 @@ public class StageInfo
     /// </summary>
     private int GetDifficultyBonusConstant()
     {
-        if(this.stage_id == ("BEGINNER")) return (int)DifficultyBonus.beginner;
-        else if(this.stage_id == ("ADVANCED")) return (int)DifficultyBonus.advanced;
-        else if(this.stage_id == ("EXPERT")) return (int)DifficultyBonus.expert;
+        if(this.stage_id == Defines.GAME_LEVEL_BEGINNER) return (int)DifficultyBonus.beginner;
+        else if(this.stage_id == Defines.GAME_LEVEL_ADVANCED) return (int)DifficultyBonus.advanced;
+        else if(this.stage_id == Defines.GAME_LEVEL_EXPERT) return (int)DifficultyBonus.expert;
         return -1;
     }
     
@@ -115,9 +115,9 @@ public class GameInfo
         stagePlayedTime = 0;
         stageList = new List<StageInfo>();
         
-        stageList.Add(new StageInfo("BEGINNER"));
-        stageList.Add(new StageInfo("ADVANCED"));
-        stageList.Add(new StageInfo("EXPERT"));
+        stageList.Add(new StageInfo(Defines.GAME_LEVEL_BEGINNER));
+        stageList.Add(new StageInfo(Defines.GAME_LEVEL_ADVANCED));
+        stageList.Add(new StageInfo(Defines.GAME_LEVEL_EXPERT));
     }
 
     static GameInfo _instance = new GameInfo();
@@ -168,9 +168,9 @@ public class GameInfo
     public void Reset()
     {
         this.stageList = new List<StageInfo>();
-        stageList.Add(new StageInfo("BEGINNER"));
-        stageList.Add(new StageInfo("ADVANCED"));
-        stageList.Add(new StageInfo("EXPERT"));
+        stageList.Add(new StageInfo(Defines.GAME_LEVEL_BEGINNER));
+        stageList.Add(new StageInfo(Defines.GAME_LEVEL_ADVANCED));
+        stageList.Add(new StageInfo(Defines.GAME_LEVEL_EXPERT));
         
         this.stagePlayedTime = 0;
         this.savedExp = 0;
@@ -262,9 +262,9 @@ public class GameInfo
     {
         if(i < 0 || i >= 50)
             return null;
-        if(GameSystemInfo.instance.IsLocale("English"))
+        if(GameSystemInfo.instance.IsLocale(Defines.ENGLISH))
             return achievementInfo.name_list[i];
-        else if(GameSystemInfo.instance.IsLocale("Korean"))
+        else if(GameSystemInfo.instance.IsLocale(Defines.KOREAN))
             return achievementInfo.name_list_kor[i];
         else
             return achievementInfo.name_list_jpn[i];
@@ -275,9 +275,9 @@ public class GameInfo
     {
         if(i < 0 || i >= 50)
             return null;
-        if(GameSystemInfo.instance.IsLocale("English"))
+        if(GameSystemInfo.instance.IsLocale(Defines.ENGLISH))
             return achievementInfo.goal_list[i];
-        else if(GameSystemInfo.instance.IsLocale("Korean"))
+        else if(GameSystemInfo.instance.IsLocale(Defines.KOREAN))
             return achievementInfo.goal_list_kor[i];
         else
             return achievementInfo.goal_list_jpn[i];

@@ -100,7 +100,7 @@ public class GameUIEntityManager : UIEntityManager {
 	#region PopUp Panel
 	public void OnPauseBtnClick(GameObject btn) {
 		PopupController.PopupCallback callback = delegate(string response, PopupParam popupParam) {
-			if(popupParam.condition == "REPLAY") {
+			if(popupParam.condition == Defines.GAME_REPLAY) {
 				Restart();
 			} 
 

@@ -75,7 +75,7 @@ public class HelpPopupEntity : BasePopupEntity
 	}
 
 	private void OnExitBtnClick(GameObject btn) {
-		SoundController.instance.Play("UIClose");
+		SoundController.instance.Play(SoundName.UI_CLOSE);
 		PopupController.instance.Close(popupName);
 	}
 

@@ -51,11 +51,11 @@ public class NetworkRequestController
     {
         LoginSendPacket packet = new LoginSendPacket(IncreaseBlockSeq());
         packet.uuid = SystemInfo.deviceUniqueIdentifier;
-        packet.countryCode = "Korean";
+        packet.countryCode = Defines.KOREAN;
         packet.name = name;
         packet.emblem = emblem;
         
-        PacketPackage packetPackage = new PacketPackage("front/login", callback);
+        PacketPackage packetPackage = new PacketPackage(Protocol.Login, callback);
         packetPackage.sendPacket = packet;
         AddSendPacketPackageList(packetPackage);
     }
@@ -68,7 +68,7 @@ public class NetworkRequestController
         // Init is answered from locally saved data and never by the server.
         packet.isLocal = true;
         
-        PacketPackage packetPackage = new PacketPackage("Init", callback);
+        PacketPackage packetPackage = new PacketPackage(Protocol.Init, callback);
         packetPackage.sendPacket = packet;
         
         AddSendPacketPackageList(packetPackage);
@@ -82,7 +82,7 @@ public class NetworkRequestController
         packet.lapTime = lapTime;
         packet.emblem = emblem;
         
-        PacketPackage packetPackage = new PacketPackage("score/update/score", callback);
+        PacketPackage packetPackage = new PacketPackage(Protocol.RankScoreUpdate, callback);
         packetPackage.sendPacket = packet;
         
         AddSendPacketPackageList(packetPackage);
@@ -98,7 +98,7 @@ public class NetworkRequestController
         
         MyLogger.Log("dd", start.ToString() + " "+ end.ToString());
         
-        PacketPackage packetPackage = new PacketPackage("score/ranking", callback);
+        PacketPackage packetPackage = new PacketPackage(Protocol.Rank, callback);
         packetPackage.sendPacket = packet;
         
         AddSendPacketPackageList(packetPackage);
@@ -109,7 +109,7 @@ public class NetworkRequestController
         ChangeNameSendPacket packet = new ChangeNameSendPacket(IncreaseBlockSeq());
         packet.name = name;
         
-        PacketPackage packetPackage = new PacketPackage("front/update/name", callback);
+        PacketPackage packetPackage = new PacketPackage(Protocol.ChangeName, callback);
         packetPackage.sendPacket = packet;
         AddSendPacketPackageList(packetPackage);
     }
@@ -119,7 +119,7 @@ public class NetworkRequestController
         ChangeIconSendPacket packet = new ChangeIconSendPacket(IncreaseBlockSeq());
         packet.emblem = iconIndex;
         
-        PacketPackage packetPackage = new PacketPackage("front/update/emblem", callback);
+        PacketPackage packetPackage = new PacketPackage(Protocol.ChangeIcon, callback);
         packetPackage.sendPacket = packet;
         AddSendPacketPackageList(packetPackage);
     }
@@ -128,8 +128,8 @@ public class NetworkRequestController
     public void RequestRankReset(PacketPackage.OnRecvCallback callback = null)
     {
         RankResetSendPacket packet = new RankResetSendPacket(IncreaseBlockSeq());
-        packet.countryCode = "Korean";
-        PacketPackage packetPackage = new PacketPackage("proxy/clearUserData", callback);
+        packet.countryCode = Defines.KOREAN;
+        PacketPackage packetPackage = new PacketPackage(Protocol.RankReset, callback);
         packetPackage.sendPacket = packet;
         AddSendPacketPackageList(packetPackage);
     }

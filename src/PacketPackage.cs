@@ -57,24 +57,24 @@ public class PacketPackage
     {
         switch(uri)
         {
-            case("Init"):
+            case(Protocol.Init):
                 recvPacket = this.Deserialize<InitRecvPacket>(recvString);
                 break;
-            case("front/login"):
+            case(Protocol.Login):
                 recvPacket = this.Deserialize<LoginRecvPacket>(recvString);
                 break;
-            case("score/ranking"):
+            case(Protocol.Rank):
                 recvPacket = this.Deserialize<RankRecvPacket>(recvString);
                 break;
-            case("score/update/score"):
+            case(Protocol.RankScoreUpdate):
                 recvPacket = this.Deserialize<RankUpdateRecvPacket>(recvString);
                 break;
-            case("proxy/clearUserData"):
+            case(Protocol.RankReset):
                 recvPacket = this.Deserialize<RankResetRecvPacket>(recvString);
                 break;
-            case("front/update/emblem"):
+            case(Protocol.ChangeIcon):
             // Both profile updates need only the base errorCode.
-            case("front/update/name"):
+            case(Protocol.ChangeName):
                 recvPacket = this.Deserialize<RecvPacket>(recvString);
                 break;
         }

@@ -66,7 +66,7 @@ public class PausePopupEntity : BasePopupEntity
     {
         // popupParameter.condition is set by the button that closed the popup, so retry plays its
         // own closing animation.
-        if (popupParameter.condition == "REPLAY")
+        if (popupParameter.condition == Defines.GAME_REPLAY)
         {
             base.DeactivateWithCallback("pauseRestart");
         }
@@ -91,19 +91,19 @@ public class PausePopupEntity : BasePopupEntity
         }
 
         // Marks the close as a plain resume; the closing animation and the caller read this value.
-        popupParameter = new PopupParam("closed");
+        popupParameter = new PopupParam(Defines.POPUP_RESPONSE_CLOSE);
         GameController.instance.SetBlockVisibility(true);
-        SoundController.instance.Play("buttonSoundApply", true, null, false);
+        SoundController.instance.Play(SoundName.UI_APPLY, true, null, false);
         PopupController.instance.Close(popupName);
     }
 
     void OnRetryClick(GameObject btn)
     {
         GameController.instance.SetBlockVisibility(true);
-        SoundController.instance.Play("buttonSoundApply", true, null, false);
+        SoundController.instance.Play(SoundName.UI_APPLY, true, null, false);
 
         // Set before Close so DeactivateWithCallback sees "REPLAY" and plays "pauseRestart".
-        popupParameter = new PopupParam("REPLAY");
+        popupParameter = new PopupParam(Defines.GAME_REPLAY);
         PopupController.instance.Close(popupName);
     }
 

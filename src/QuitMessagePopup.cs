@@ -29,7 +29,7 @@ public class QuitMessagePopup : BasePopupEntity {
 	}
 
 	void OnCancelButton(GameObject go) {
-		SoundController.instance.Play("buttonSoundApply", true);
+		SoundController.instance.Play(SoundName.UI_APPLY, true);
 		PopupController.instance.Close(popupName);
 	}
 

@@ -218,7 +218,7 @@ public class RankingPopupEntity : BasePopupEntity
         PacketPackage.OnRecvCallback onRecvCallback;
         onRecvCallback = delegate(string error, PacketPackage packetPackage) {
             if (clearCountAtRequest != clearCount) return;
-            if (error == "OK")
+            if (error == PacketPackage.ErrorCode.OK)
             {
                 RankRecvPacket rankRecvPacket = packetPackage.recvPacket as RankRecvPacket;
 
@@ -301,7 +301,7 @@ public class RankingPopupEntity : BasePopupEntity
         PacketPackage.OnRecvCallback onRecvCallback;
         onRecvCallback = delegate(string error, PacketPackage packetPackage) {
             if (clearCountAtRequest != clearCount) return;
-            if (error == "OK")
+            if (error == PacketPackage.ErrorCode.OK)
             {
                 RankRecvPacket rankRecvPacket = packetPackage.recvPacket as RankRecvPacket;
 
@@ -412,13 +412,13 @@ public class RankingPopupEntity : BasePopupEntity
     {
         // Resets paging so each opening loads from the first page.
         Init();
-        // Locale is fixed to "Korean" here, and the first load uses that literal too.
-        currentLocaleTap = "Korean";
+        // Locale is fixed to Korean here, and the first load uses it too.
+        currentLocaleTap = Defines.KOREAN;
         // popupParam must carry stageInfo; the stage id picks the starting difficulty tab.
         currentLevelTap = popupParam.stageInfo.stage_id;
         MyLogger.Red("Activate---", currentLevelTap);
         base.Activate(layerIndex, popupParam, Callback, "popupAppear");
-        Refresh(currentLevelTap, "Korean");
+        Refresh(currentLevelTap, Defines.KOREAN);
         SelectInitialTab(currentLevelTap);
     }
 
@@ -436,8 +436,8 @@ public class RankingPopupEntity : BasePopupEntity
 
     void OnExitBtnClick(GameObject btn)
     {
-        popupParameter = new PopupParam("closed");
-        SoundController.instance.Play("UIClose", true, null, false);
+        popupParameter = new PopupParam(Defines.POPUP_RESPONSE_CLOSE);
+        SoundController.instance.Play(SoundName.UI_CLOSE, true, null, false);
         PopupController.instance.Close(popupName);
 
         // Clears the active toggle of group 1 when the popup closes.
@@ -450,17 +450,17 @@ public class RankingPopupEntity : BasePopupEntity
 		// Each tab records that its board was viewed; viewing all three completes achievement 27.
 		if (btn.name == "tabBeginner")
 		{
-			currentLevelTap = "BEGINNER";
+			currentLevelTap = Defines.GAME_LEVEL_BEGINNER;
 			Me.instance.SetCheckedRanking(0);
 		}
 		else if (btn.name == "tabAdvanced")
 		{
-			currentLevelTap = "ADVANCED";
+			currentLevelTap = Defines.GAME_LEVEL_ADVANCED;
 			Me.instance.SetCheckedRanking(1);
 		}
 		else if (btn.name == "tabExpert")
 		{
-			currentLevelTap = "EXPERT";
+			currentLevelTap = Defines.GAME_LEVEL_EXPERT;
 			Me.instance.SetCheckedRanking(2);
 		}
 		

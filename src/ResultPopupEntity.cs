@@ -229,7 +229,7 @@ public class ResultPopupEntity : BasePopupEntity
 
         PacketPackage.OnRecvCallback callback = (error, packetPackage) => 
             {
-                if (error == "OK")
+                if (error == PacketPackage.ErrorCode.OK)
                 {
                     RankUpdateRecvPacket rankUpdateRecvPacket = packetPackage.recvPacket as RankUpdateRecvPacket;
 
@@ -302,7 +302,7 @@ public class ResultPopupEntity : BasePopupEntity
 
         // Lap time is sent in milliseconds. The local stage record is updated only after this
         // request is issued and after UpdateUI has read the old times.
-        NetworkRequestController.instance.RequestRankUpdate(currentPlayingStageInfo.stage_id, "Korean",ms , 0, callback);
+        NetworkRequestController.instance.RequestRankUpdate(currentPlayingStageInfo.stage_id, Defines.KOREAN,ms , 0, callback);
         currentPlayingStageInfo.UpdateLapTime(popupParam.currentTime);
         currentPlayingStageInfo.IncreasePlayCount();
 
@@ -332,7 +332,7 @@ public class ResultPopupEntity : BasePopupEntity
             {
                 // Any response other than "accepted", such as closing the popup, is stored as
                 // declined. Either flag stops the prompt from appearing again.
-                if (response == "accepted")
+                if (response == Defines.POPUP_RESPONSE_ACCEPT)
                 {
                     Me.instance.UserReviewedThisGame();
                 }
@@ -358,7 +358,7 @@ public class ResultPopupEntity : BasePopupEntity
             Me.instance.currentTutorial++;
             DataSaver.instance.SaveUserData();
 
-            TutorialManager.instance.CreateTutorial("UI/Tutorial/Tutorial Result_Ad", null);
+            TutorialManager.instance.CreateTutorial(Defines.TUTORIAL_RESULT_PATH, null);
         }
     }
 
@@ -428,7 +428,7 @@ public class ResultPopupEntity : BasePopupEntity
     {
         // "REPLAY" is the param handed back when the popup closes, which tells the caller to
         // restart.
-        popupParameter = new PopupParam("REPLAY");
+        popupParameter = new PopupParam(Defines.GAME_REPLAY);
         PopupController.instance.Close(popupName);
     }
 
@@ -707,13 +707,13 @@ public class ResultPopupEntity : BasePopupEntity
         // An unlisted stage_id gets only the IQ achievements.
         switch (stageInfo.stage_id)
         {
-            case "BEGINNER":
+            case Defines.GAME_LEVEL_BEGINNER:
                 ApplyEasyDiffcultyAchievement(stageInfo, userInfo, elapsedTime);
                 break;
-            case "ADVANCED":
+            case Defines.GAME_LEVEL_ADVANCED:
                 ApplyAdvancedDiffcultyAchievement(stageInfo, userInfo, elapsedTime);
                 break;
-            case "EXPERT":
+            case Defines.GAME_LEVEL_EXPERT:
                 ApplyExpertDiffcultyAchievement(stageInfo, userInfo, elapsedTime);
                 break;
         }

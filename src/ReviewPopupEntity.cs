@@ -40,7 +40,7 @@ public class ReviewPopupEntity : BasePopupEntity
     {
         MyLogger.Log("DEBUG", gameObject.name + " OnExit click");
 
-        SoundController.instance.Play("UIClose");
+        SoundController.instance.Play(SoundName.UI_CLOSE);
         PopupController.instance.Close(popupName);
     }
 
@@ -51,7 +51,7 @@ public class ReviewPopupEntity : BasePopupEntity
         Application.OpenURL("https://links.example/review");
         // Only this button sets "accepted", which the result popup stores as reviewed. It also
         // grants achievement 43.
-        response = "accepted";
+        response = Defines.POPUP_RESPONSE_ACCEPT;
         Me.instance.SetCompeletedAchievement(43);
         PopupController.instance.Close(popupName);
     }

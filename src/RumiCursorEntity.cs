@@ -411,7 +411,7 @@ public class RumiCursorEntity : MonoBehaviour {
 			return;
 		}
 
-		SoundController.instance.Play("blockGrab", true);
+		SoundController.instance.Play(SoundName.GAME_GRABBLOCK, true);
 
 		// The tile leaves its set before its slot is freed and set status is checked again.
 		GameEntityManager.instance.UnCheckSet(slot.mBlock);
@@ -479,7 +479,7 @@ public class RumiCursorEntity : MonoBehaviour {
 			return;
 		}
 
-		SoundController.instance.Play( "blockDrop", true);
+		SoundController.instance.Play( SoundName.GAME_DROPBLOCK, true);
 
 		// add block to slot object transform
 		slot.mBlock = dragged;

@@ -31,13 +31,13 @@ public class SelectDifficultyPopupEntity : BasePopupEntity
 
     private void UpdateUI(PopupParam popupParameter)
     {
-        StageInfo stageInfo = GameInfo.instance.GetStageInfo("BEGINNER");
+        StageInfo stageInfo = GameInfo.instance.GetStageInfo(Defines.GAME_LEVEL_BEGINNER);
         labelEasyLapTime.text = Defines.TimeTextFormat(stageInfo.best_lap_time);
 
-        stageInfo = GameInfo.instance.GetStageInfo("ADVANCED");
+        stageInfo = GameInfo.instance.GetStageInfo(Defines.GAME_LEVEL_ADVANCED);
         labelNormalLapTime.text = Defines.TimeTextFormat(stageInfo.best_lap_time);
 
-        stageInfo = GameInfo.instance.GetStageInfo("EXPERT");
+        stageInfo = GameInfo.instance.GetStageInfo(Defines.GAME_LEVEL_EXPERT);
         labelHardLapTime.text = Defines.TimeTextFormat(stageInfo.best_lap_time);
     }
 
@@ -64,21 +64,21 @@ public class SelectDifficultyPopupEntity : BasePopupEntity
     {
         // "closed" tells the caller no difficulty was picked. The other buttons return the stage
         // id itself.
-        popupParameter = new PopupParam("closed");
-        SoundController.instance.Play("UIClose");
+        popupParameter = new PopupParam(Defines.POPUP_RESPONSE_CLOSE);
+        SoundController.instance.Play(SoundName.UI_CLOSE);
         PopupController.instance.Close(popupName);
     }
 
     private void OnBeginnerClick(GameObject btn)
     {
-        popupParameter = new PopupParam("BEGINNER");
+        popupParameter = new PopupParam(Defines.GAME_LEVEL_BEGINNER);
 
         PopupController.instance.Close(popupName);
     }
 
     private void OnAdvancedClick(GameObject btn)
     {
-        popupParameter = new PopupParam("ADVANCED");
+        popupParameter = new PopupParam(Defines.GAME_LEVEL_ADVANCED);
         PopupController.instance.Close(popupName);
     }
 

@@ -50,43 +50,43 @@ public class SelectLanguagePopupEntity : BasePopupEntity
 
         // Only an exact "Korean", "Japanese" or "English" locale is highlighted. Any other value
         // leaves all three plain.
-        if (locale.CompareTo("Korean") == 0)
+        if (locale.CompareTo(Defines.KOREAN) == 0)
             GetComponent<UILabel>("btnKorean", "label").text = "[41b6ff]" + koreanStr + "[-]";
-        else if (locale.CompareTo("Japanese") == 0)
+        else if (locale.CompareTo(Defines.JAPANESE) == 0)
             GetComponent<UILabel>("btnJapanese", "label").text = "[41b6ff]" + japaneseStr + "[-]";
-        else if (locale.CompareTo("English") == 0)
+        else if (locale.CompareTo(Defines.ENGLISH) == 0)
             GetComponent<UILabel>("btnEnglish", "label").text = "[41b6ff]" + englishStr + "[-]";
     }
 
     private void OnSelectKorean(GameObject btn)
     {
-        popupParameter = new PopupParam("closed");
+        popupParameter = new PopupParam(Defines.POPUP_RESPONSE_CLOSE);
         // language is the display name, and condition is the locale key the caller compares
         // against.
         popupParameter.language = "한국어";
-        popupParameter.condition = "Korean";
+        popupParameter.condition = Defines.KOREAN;
         PopupController.instance.Close(popupName);
     }
 
     private void OnSelectJapanese(GameObject btn)
     {
-        popupParameter = new PopupParam("closed");
+        popupParameter = new PopupParam(Defines.POPUP_RESPONSE_CLOSE);
         popupParameter.language = "日本語";
-        popupParameter.condition = "Japanese";
+        popupParameter.condition = Defines.JAPANESE;
         PopupController.instance.Close(popupName);
     }
 
     private void OnSelectEnglish(GameObject btn)
     {
-        popupParameter = new PopupParam("closed");
+        popupParameter = new PopupParam(Defines.POPUP_RESPONSE_CLOSE);
         popupParameter.language = "English";
-        popupParameter.condition = "English";
+        popupParameter.condition = Defines.ENGLISH;
         PopupController.instance.Close(popupName);
     }
 
     public override void CloseByAndroidBack()
     {
-        popupParameter = new PopupParam("closed");
+        popupParameter = new PopupParam(Defines.POPUP_RESPONSE_CLOSE);
         // Back returns the current locale as the condition, so the caller sees no change of
         // language.
         popupParameter.condition = GameSystemInfo.instance.GetLocale();

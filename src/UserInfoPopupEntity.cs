@@ -87,16 +87,16 @@ public class UserInfoPopupEntity : BasePopupEntity
         // Appended to each play count after a space, e.g. "12 " followed by the localized text.
         string suffix = " "+ LocalizationManager.instance.GetValue("23");
         //beginner
-        stageInfo = gameInfo.GetStageInfo("BEGINNER");
+        stageInfo = gameInfo.GetStageInfo(Defines.GAME_LEVEL_BEGINNER);
         // The ClearCount labels show the best lap time and the Record labels show the play count.
         labelClearCountBeginner.text = Defines.TimeTextFormat(stageInfo.best_lap_time);
         labelRecordBeginner.text = stageInfo.play_count + suffix;
         //advance
-        stageInfo = gameInfo.GetStageInfo("ADVANCED");
+        stageInfo = gameInfo.GetStageInfo(Defines.GAME_LEVEL_ADVANCED);
         labelClearCountAdvanced.text = Defines.TimeTextFormat(stageInfo.best_lap_time);
         labelRecordAdvanced.text = stageInfo.play_count + suffix;
         //expert
-        stageInfo = gameInfo.GetStageInfo("EXPERT");
+        stageInfo = gameInfo.GetStageInfo(Defines.GAME_LEVEL_EXPERT);
         labelClearCountExpert.text = Defines.TimeTextFormat(stageInfo.best_lap_time);
         labelRecordExpert.text = stageInfo.play_count + suffix;
     }
@@ -184,7 +184,7 @@ public class UserInfoPopupEntity : BasePopupEntity
 
                 //db updating
                 PacketPackage.OnRecvCallback recvCallback = (string error, PacketPackage packetPackage) => {
-                    if(error == "OK") {
+                    if(error == PacketPackage.ErrorCode.OK) {
                     }
                 };
                 // The local icon and achievement are set before this request, and its result does
@@ -204,7 +204,7 @@ public class UserInfoPopupEntity : BasePopupEntity
             
             // "closed" means the name popup was dismissed without a new name. Any other condition
             // applies popupParam.name.
-            if("closed" != popupParam.condition) {
+            if(Defines.POPUP_RESPONSE_CLOSE != popupParam.condition) {
                 //actual data set to name
                 Me.instance.name = popupParam.name;
 
@@ -231,10 +231,10 @@ public class UserInfoPopupEntity : BasePopupEntity
     {
         // Uses the same "closed" condition, so whoever opened this popup can tell an exit from a
         // change.
-        popupParameter = new PopupParam("closed");
+        popupParameter = new PopupParam(Defines.POPUP_RESPONSE_CLOSE);
         popupParameter.name = labelUserName.text;
 
-		SoundController.instance.Play("UIClose",true,null,false);
+		SoundController.instance.Play(SoundName.UI_CLOSE,true,null,false);
 		PopupController.instance.Close(popupName);
     }
     #endregion
