@@ -24,8 +24,8 @@ public class AchievementIconEntity
 	{
 		// Requires a prior Select on an unlocked icon, or selected is null. Index 54 is returned
 		// as is; any other index is shifted up by one.
-		if(selected.indexInToggle == 54){
-			return 54;
+		if(selected.indexInToggle == (int)AchievementName.DEFAULT_ICON){
+			return (int)AchievementName.DEFAULT_ICON;
 		}
 		return selected.indexInToggle+1;
 	}

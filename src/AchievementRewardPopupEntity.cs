@@ -65,16 +65,16 @@ public class AchievementRewardPopupEntity : BasePopupEntity
 	/// </summary>
 	public void ShowAchievementReward(int iconIndex){
 		switch( iconIndex ){
-			case 50:
-				labelPercentage.text = 20 + "%";
+			case (int)AchievementName.BRONZE_REWARD_ICON:
+				labelPercentage.text = Defines.ACHIEVEMENT_BRONZE_COUNT + "%";
 				spriteTrophyIcon.spriteName = "achievementRewardIcon_01";
 			break;
-			case 51:
-				labelPercentage.text = 60 + "%";
+			case (int)AchievementName.SILVER_REWARD_ICON:
+				labelPercentage.text = Defines.ACHIEVEMENT_SILVER_COUNT + "%";
 				spriteTrophyIcon.spriteName = "achievementRewardIcon_02";
 			break;
-			case 52:
-				labelPercentage.text = 100 + "%";
+			case (int)AchievementName.GOLDEN_REWARD_ICON:
+				labelPercentage.text = Defines.ACHIEVEMENT_GOLDEN_COUNT + "%";
 				spriteTrophyIcon.spriteName = "achievementRewardIcon_03";
 			break;
 		}

@@ -32,7 +32,7 @@ public class GameController : BaseController {
     /// Cells stay null until Initialize fills them, which is why Clear checks for null.
     /// </summary>
     private GameController() {
-        kubArray = new RumiBlockEntityInfo[8,13];
+        kubArray = new RumiBlockEntityInfo[Defines.SETSIZE, Defines.NUMBERSIZE];
         kubOnTable = new List<RumiBlockEntityInfo>();
     }
 
@@ -127,9 +127,9 @@ public class GameController : BaseController {
         // Initialize fills the whole grid.
         if (kubArray[0, 0] != null)
         {
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < Defines.SETSIZE; i++)
             {
-                for (int j = 0; j < 13; j++)
+                for (int j = 0; j < Defines.NUMBERSIZE; j++)
                 {
                     kubArray[i, j].table = false;
                 }
@@ -159,7 +159,7 @@ public class GameController : BaseController {
         GameUIEntityManager.instance.SetTimerTextUI(GameInfo.instance.stagePlayedTime);
         
         //flag reset for repeated activity
-        Me.instance.ResetRepeatedFlag(25);
+        Me.instance.ResetRepeatedFlag(Defines.AchievementCode.RESTART);
 
         InitInterstitialAd();
         //select stage
@@ -244,9 +244,9 @@ public class GameController : BaseController {
     public void Initialize()
     {
         //kub init
-        for (int j = 0; j < 13; j++) // j for number
+        for (int j = 0; j < Defines.NUMBERSIZE; j++) // j for number
         {
-            for (int i = 0; i < 8; i++) // i for color
+            for (int i = 0; i < Defines.SETSIZE; i++) // i for color
             {
                 kubArray[i, j] = new RumiBlockEntityInfo(i, j, false);
             }
@@ -285,9 +285,9 @@ public class GameController : BaseController {
     }
 
     private RumiBlockEntityInfo GetNextAvailableBlock() {
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Defines.SETSIZE; i++)
         {
-            for (int j = 0; j < 13; j++)
+            for (int j = 0; j < Defines.NUMBERSIZE; j++)
             {
                 if (!kubArray[i, j].table) {
                     return kubArray[i, j];
@@ -302,17 +302,17 @@ public class GameController : BaseController {
     /// if every draw hits a dealt cell, and callers treat that as a failed attempt.
     /// </summary>
     private RumiBlockEntityInfo GetRandomBlock (int colorSize, int numberSize) {
-        if (colorSize > 8) {
-            colorSize = 8;
+        if (colorSize > Defines.SETSIZE) {
+            colorSize = Defines.SETSIZE;
         }
-        if (numberSize > 13) {
-            numberSize = 13;
+        if (numberSize > Defines.NUMBERSIZE) {
+            numberSize = Defines.NUMBERSIZE;
         }
 
         // random check until made 5 times
         for (int consumed = 0; consumed < 5; consumed++) {
-            int colorIndex = Random.Range(0, 8);
-            int numberIndex = Random.Range(0, 13);
+            int colorIndex = Random.Range(0, Defines.SETSIZE);
+            int numberIndex = Random.Range(0, Defines.NUMBERSIZE);
             if (!kubArray[colorIndex, numberIndex].table) {
                 return kubArray[colorIndex, numberIndex];
             }
@@ -326,19 +326,19 @@ public class GameController : BaseController {
 
     //random pick
     private int[] GetSameNumberSetStart(out int size, int number) {
-        int[] colors = new int[4];
+        int[] colors = new int[Defines.COLORSIZE];
         size = 0;
 
         int check = 0;
         // The target size ranges from 3 to MaxGroupSize inclusive.
-        int lastLength = Random.Range(3, MaxGroupSize + 1);
+        int lastLength = Random.Range(Defines.MINGROUPSIZE, MaxGroupSize + 1);
 
-        for (int i = 0; i < 8; i++) {
+        for (int i = 0; i < Defines.SETSIZE; i++) {
             if (IsEmpty(kubArray[i, number])) {
                 // Colours i and i+4 share one bit (e.g. colours 1 and 5 both use bit 2), so a
                 // group holds at most one of each pair. That caps a group at 4, the length of
                 // colors.
-                int s = 1 << (i % 4);
+                int s = 1 << (i % Defines.COLORSIZE);
                 if ((check & s) == s) {
                     continue;
                 }
@@ -353,7 +353,7 @@ public class GameController : BaseController {
         if (size > lastLength) {
             size = lastLength;
         }
-        if (size < 3) {
+        if (size < Defines.MINGROUPSIZE) {
             return null;
         }
         return colors;
@@ -361,7 +361,7 @@ public class GameController : BaseController {
     
     //return whether set is made
     private bool CreateSameNumberSet() {
-        RumiBlockEntityInfo baseBlock = GetRandomBlock(8, 13);
+        RumiBlockEntityInfo baseBlock = GetRandomBlock(Defines.SETSIZE, Defines.NUMBERSIZE);
         if (baseBlock == null) {
             Debug.Log("-----------------------------------------------");
             Debug.Log("-----------------------------------------------");
@@ -392,7 +392,7 @@ public class GameController : BaseController {
             return 0;
         }
         // Counts consecutive free numbers from the start, stopping at a dealt one or after 12.
-        for (; indexToStart < 13; indexToStart++) {
+        for (; indexToStart < Defines.NUMBERSIZE; indexToStart++) {
             if (kubArray[color, indexToStart].table) {
                 break;
             }
@@ -403,18 +403,18 @@ public class GameController : BaseController {
 
     //return whether set is made
     private bool CreateSameColorSet() {
-        RumiBlockEntityInfo baseBlock = GetRandomBlock(8, 10);
+        RumiBlockEntityInfo baseBlock = GetRandomBlock(Defines.SETSIZE, 10);
         if (baseBlock == null) {
             Debug.Log("--------------------------------");
             Debug.Log("--------------------------------");
             return false;
         }
         //random length
-        int lastLength = Random.Range(3, MaxRunSize + 1);
+        int lastLength = Random.Range(Defines.MINRUNSIZE, MaxRunSize + 1);
 
         int totalLength = GetSameColorLength(baseBlock.color, baseBlock.number);
 
-        if (totalLength >= 3) {
+        if (totalLength >= Defines.MINRUNSIZE) {
             if (totalLength > lastLength) {
                 totalLength = lastLength;
             }

@@ -349,7 +349,7 @@ public class GameEntityManager : BaseEntityManager {
 	private RumiBlockEntity CreateBlockFromPrefab(RumiBlockEntityInfo block) {
 		GameObject prefab = null;
 		// Jokers take precedence over colour; colours 0 to 3 map to red, green, blue and black.
-		int color = block.color % 4;
+		int color = block.color % Defines.COLORSIZE;
 		// Prefab call for each block
 		if(block.isJoker) {
 			prefab = Loader.LoadPrefab(Defines.JOKER_LOAD_PATH);
@@ -655,7 +655,7 @@ public class GameEntityManager : BaseEntityManager {
 			}
 			// Rejects trailing jokers that would stand for numbers above 12: one joker after 12
 			// would be 13.
-			if(slotArray[last-jokerCount, yIdx].mBlock.GetNumber() >= 13-jokerCount) {
+			if(slotArray[last-jokerCount, yIdx].mBlock.GetNumber() >= Defines.NUMBERSIZE-jokerCount) {
 				return true;
 			}
 		}
@@ -674,7 +674,7 @@ public class GameEntityManager : BaseEntityManager {
 	private bool FindSameColorSet(int yIdx, int start, int last) {
 		int temp = last+1-start;
 		// Runs need at least 3 tiles and have no upper length.
-		if (temp < 3) {
+		if (temp < Defines.MINRUNSIZE) {
 			return false;
 		}
 		if(CheckIfBoundaryInvalidJoker(yIdx, start, last)) {
@@ -705,7 +705,7 @@ public class GameEntityManager : BaseEntityManager {
 		int temp = last+1-start;
 		// Groups hold 3 or 4 tiles. Each non-joker pair must share a number and differ in colour,
 		// and jokers match anything.
-		if (temp < 3 || temp > 4) {
+		if (temp < Defines.MINGROUPSIZE || temp > Defines.MAXGROUPSIZE) {
 			return false;
 		}
 		

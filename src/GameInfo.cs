@@ -182,7 +182,7 @@ public class GameInfo
     /// </summary>
     public long GetLevelUpTotalExp(int iq)
     {
-        int index = iq - 80;
+        int index = iq - Defines.BASE_IQ_CONSTANT;
         if(index < 0)
         {
             return 0;
@@ -201,10 +201,10 @@ public class GameInfo
             var t = expInfo.totalExp_list[n];
             if(t > totalExp)
             {
-                return 80 + n;
+                return Defines.BASE_IQ_CONSTANT + n;
             }
         }
-        return 80 + expInfo.totalExp_list.Count - 1;
+        return Defines.BASE_IQ_CONSTANT + expInfo.totalExp_list.Count - 1;
     }
     
     public void SetExpInfo(ExpInfo expInfo)
@@ -260,7 +260,7 @@ public class GameInfo
     /// </summary>
     public string GetAchievementName(int i)
     {
-        if(i < 0 || i >= 50)
+        if(i < 0 || i >= (int)AchievementName.ACHIEVEMENT_ONLY_SIZE)
             return null;
         if(GameSystemInfo.instance.IsLocale(Defines.ENGLISH))
             return achievementInfo.name_list[i];
@@ -273,7 +273,7 @@ public class GameInfo
     
     public string GetAchievementDescription(int i)
     {
-        if(i < 0 || i >= 50)
+        if(i < 0 || i >= (int)AchievementName.ACHIEVEMENT_ONLY_SIZE)
             return null;
         if(GameSystemInfo.instance.IsLocale(Defines.ENGLISH))
             return achievementInfo.goal_list[i];
@@ -293,7 +293,7 @@ public class GameInfo
             tmp += achievementInfo.iconName_list[n].ToString() + " " ;
         }
         
-        if(i < 0 || i >= 53)
+        if(i < 0 || i >= (int)AchievementName.SIZE)
             return null;
         return achievementInfo.iconName_list[i];
     }
@@ -303,7 +303,7 @@ public class GameInfo
     /// </summary>
     public int GetAchievementGoalTarget(int i)
     {
-        if(i < 0 || i >= 50)
+        if(i < 0 || i >= (int)AchievementName.ACHIEVEMENT_ONLY_SIZE)
             return 1;
         return achievementInfo.goalCount_list[i];
     }

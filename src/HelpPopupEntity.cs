@@ -38,7 +38,7 @@ public class HelpPopupEntity : BasePopupEntity
 	{
 		// Created once in Awake, so pages seen across several openings all count. Page 0 counts as
 		// seen because the popup opens on it.
-		isPageSeen = new bool[4];
+		isPageSeen = new bool[maxPage];
 		isPageSeen[0] = true;
 
 		animation = GetComponent<AnimationEntity>("pages");
@@ -113,7 +113,7 @@ public class HelpPopupEntity : BasePopupEntity
 			}
 			
 			if(isAllSeen){
-				Me.instance.SetCompeletedAchievement(28,true);
+				Me.instance.SetCompeletedAchievement((int)AchievementName.RULES,true);
 			}
 		}
 

@@ -70,7 +70,7 @@ public class IconChangePopupEntity : BasePopupEntity
 		
 		// Default icon always fills list position 0 under object "1", with icon index 54, and is
 		// never locked.
-		AddIcons(0, 54, "iconDefault", false);
+		AddIcons(0, (int)AchievementName.DEFAULT_ICON, "iconDefault", false);
 		iconSize = 37;
 		// iconSize must not exceed exception.Length (37), or exception[i] throws.
 		for (int i = 0; i < iconSize; i++)

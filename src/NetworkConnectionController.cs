@@ -54,13 +54,13 @@ public class NetworkConnectionController
         // The retry counter restarts for every package, and is its own, since packages sent
         // in the same frame run side by side.
         int tryCount = 0;
-        while(tryCount < 3)
+        while(tryCount < Defines.SERVER_REQUEST_TRY_COUNT)
         {
             MyLogger.Yellow("host", SERVER_HOST + packetPackage.uri);
 			HTTP.Request theRequest = new HTTP.Request("POST", SERVER_HOST + packetPackage.uri);
             theRequest.headers.Set ("Content-Type", "application/json; charset=utf-8");
             theRequest.headers.Set ("Connection", "keep-alive");
-            theRequest.timeout = 5.0f;
+            theRequest.timeout = TIME_OUT;
             theRequest.Text = jsonSendPacket;
             
             // The timestamps bracket each attempt, so after retries they reflect only the last
@@ -105,7 +105,7 @@ public class NetworkConnectionController
 		}
         
         // Reached only when all three attempts failed; a successful break leaves tryCount below 3.
-        if (tryCount >= 3)
+        if (tryCount >= Defines.SERVER_REQUEST_TRY_COUNT)
         {
             if(packetPackage.callback != null)
                 packetPackage.callback(PacketPackage.ErrorCode.REQUEST_TIMEOUT, packetPackage);

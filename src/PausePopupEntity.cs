@@ -58,7 +58,7 @@ public class PausePopupEntity : BasePopupEntity
         base.Activate(layerIndex, popupParameter, Callback, "pauseAppear");
         UpdateUI(popupParameter);
         // Opening the pause screen completes achievement 24 and saves at once.
-        Me.instance.SetCompeletedAchievement(24, true);
+        Me.instance.SetCompeletedAchievement((int)AchievementName.TIME_STOPPER, true);
         DataSaver.instance.SaveUserData();
     }
 

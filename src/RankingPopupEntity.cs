@@ -466,7 +466,7 @@ public class RankingPopupEntity : BasePopupEntity
 		
 		if (Me.instance.IsUserCheckedEveryRanking())
 		{
-			Me.instance.SetCompeletedAchievement(27, true);
+			Me.instance.SetCompeletedAchievement((int)AchievementName.MY_PLACE, true);
 		}
 		
 		MyLogger.Red(currentLevelTap, currentLocaleTap);

@@ -189,7 +189,7 @@ public class ResultPopupEntity : BasePopupEntity
 
             if (bestLapTime != 0f)
             {
-                Me.instance.SetCompeletedAchievement(33);
+                Me.instance.SetCompeletedAchievement((int)AchievementName.OLYMPIC_RECORD);
             }
 
             labelBest.text = Defines.TimeTextFormat(currentTime);
@@ -321,7 +321,7 @@ public class ResultPopupEntity : BasePopupEntity
         int totalPlayCount = GameInfo.instance.GetTotalPlayedCount();
         // The review prompt appears on every tenth total play, and only while the user has neither
         // reviewed nor declined.
-        bool isReviewablePlayCount = (totalPlayCount % 10 == 0);
+        bool isReviewablePlayCount = (totalPlayCount % Defines.INTERVAL_USER_REVIEW == 0);
 
         // 리뷰 하지 않았고
         if (Me.instance.IsGameReviewed() == false && Me.instance.IsUserDeclinedToReview() == false &&
@@ -527,7 +527,7 @@ public class ResultPopupEntity : BasePopupEntity
         spriteGageTransform.localScale = new Vector3(percent, spriteGageTransform.localScale.y, spriteGageTransform.localScale.z);
     }
 
-    private IEnumerator SetEarnExpAsync(long updatedPoint, float period = 2f)
+    private IEnumerator SetEarnExpAsync(long updatedPoint, float period = Defines.TWEEN_DEFAULT_PERIOD)
     {
         long from = 0;
         long to = updatedPoint;
@@ -544,7 +544,7 @@ public class ResultPopupEntity : BasePopupEntity
         labelEarnedExp.text = "[7e92a0]+" + Defines.ExpTextFormat(updatedPoint) + " Exp[-]";
     }
 
-    private IEnumerator SetTotalExpAsync(long savedExp, long updatedExp, float period = 2f)
+    private IEnumerator SetTotalExpAsync(long savedExp, long updatedExp, float period = Defines.TWEEN_DEFAULT_PERIOD)
     {
         long from = savedExp;
         long to = updatedExp;
@@ -645,7 +645,7 @@ public class ResultPopupEntity : BasePopupEntity
             Everyplay.ShowSharingModal();
             MyLogger.Red("EVERYPLAY", "SHOW SHARING MODAL");
 
-            Me.instance.SetCompeletedAchievement(32);
+            Me.instance.SetCompeletedAchievement((int)AchievementName.EVERYPLAY);
         }
         else
         {
@@ -659,41 +659,41 @@ public class ResultPopupEntity : BasePopupEntity
         int currentIQ = Me.instance.GetIQ();
 
         // The IQ checks are cumulative, so an IQ of 130 grants 45, 46 and 47.
-        if (currentIQ >= 90) Me.instance.SetCompeletedAchievement(45);
-        if (currentIQ >= 100) Me.instance.SetCompeletedAchievement(46);
-        if (currentIQ >= 130) Me.instance.SetCompeletedAchievement(47);
+        if (currentIQ >= 90) Me.instance.SetCompeletedAchievement((int)AchievementName.GETTING_SMARTER);
+        if (currentIQ >= 100) Me.instance.SetCompeletedAchievement((int)AchievementName.HUMAN_BEING);
+        if (currentIQ >= 130) Me.instance.SetCompeletedAchievement((int)AchievementName.SUPERB);
     }
 
     private void ApplyEasyDiffcultyAchievement(StageInfo stageInfo, SimpleUserInfo userInfo, float elapsedTime)
     {
-        userInfo.SetCompeletedAchievement(0);
-        userInfo.SetCompeletedAchievement(1);
+        userInfo.SetCompeletedAchievement((int)AchievementName.START_BRAIN_EXERCISE);
+        userInfo.SetCompeletedAchievement((int)AchievementName.PIECE_OF_CAKE);
 
         // Beginner uses strict "<" limits, while the advanced and expert checks use "<=". The
         // thresholds are cumulative, so a 2.5 s run grants 6, 7 and 8.
-        if (elapsedTime < 15f) userInfo.SetCompeletedAchievement(6);
-        if (elapsedTime < 5f) userInfo.SetCompeletedAchievement(7);
-        if (elapsedTime < 3f) userInfo.SetCompeletedAchievement(8);
+        if (elapsedTime < 15f) userInfo.SetCompeletedAchievement((int)AchievementName.AVERAGE);
+        if (elapsedTime < 5f) userInfo.SetCompeletedAchievement((int)AchievementName.FASTER);
+        if (elapsedTime < 3f) userInfo.SetCompeletedAchievement((int)AchievementName.FAST_N_FURIOUS);
     }
 
     private void ApplyAdvancedDiffcultyAchievement(StageInfo stageInfo, SimpleUserInfo userInfo, float elapsedTime)
     {
-        userInfo.SetCompeletedAchievement(2);
-        userInfo.SetCompeletedAchievement(3);
+        userInfo.SetCompeletedAchievement((int)AchievementName.PUMP_IT_UP);
+        userInfo.SetCompeletedAchievement((int)AchievementName.BRAIN_STORMING);
 
-        if (elapsedTime <= 30f) userInfo.SetCompeletedAchievement(9);
-        if (elapsedTime <= 13f) userInfo.SetCompeletedAchievement(10);
-        if (elapsedTime <= 10f) userInfo.SetCompeletedAchievement(11);
+        if (elapsedTime <= 30f) userInfo.SetCompeletedAchievement((int)AchievementName.BUZZER_BEATER);
+        if (elapsedTime <= 13f) userInfo.SetCompeletedAchievement((int)AchievementName.INJURY_TIME);
+        if (elapsedTime <= 10f) userInfo.SetCompeletedAchievement((int)AchievementName.GOODBYE_HOMERUN);
     }
 
     private void ApplyExpertDiffcultyAchievement(StageInfo stageInfo, SimpleUserInfo userInfo, float elapsedTime)
     {
-        userInfo.SetCompeletedAchievement(4);
-        userInfo.SetCompeletedAchievement(5);
+        userInfo.SetCompeletedAchievement((int)AchievementName.TOO_MANY);
+        userInfo.SetCompeletedAchievement((int)AchievementName.IM_PRO);
 
-        if (elapsedTime <= 60f) userInfo.SetCompeletedAchievement(12);
-        if (elapsedTime <= 40f) userInfo.SetCompeletedAchievement(13);
-        if (elapsedTime <= 25f) userInfo.SetCompeletedAchievement(14);
+        if (elapsedTime <= 60f) userInfo.SetCompeletedAchievement((int)AchievementName.PROFESSIONAL);
+        if (elapsedTime <= 40f) userInfo.SetCompeletedAchievement((int)AchievementName.BRAINY);
+        if (elapsedTime <= 25f) userInfo.SetCompeletedAchievement((int)AchievementName.INCREDIBLE);
     }
 
     private void ApplyAchievement(PopupParam popupParam)

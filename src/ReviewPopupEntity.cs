@@ -52,7 +52,7 @@ public class ReviewPopupEntity : BasePopupEntity
         // Only this button sets "accepted", which the result popup stores as reviewed. It also
         // grants achievement 43.
         response = Defines.POPUP_RESPONSE_ACCEPT;
-        Me.instance.SetCompeletedAchievement(43);
+        Me.instance.SetCompeletedAchievement((int)AchievementName.PARTNER);
         PopupController.instance.Close(popupName);
     }
 

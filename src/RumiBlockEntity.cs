@@ -121,7 +121,7 @@ public class RumiBlockEntity : AnimationEntity {
 	/// 1 and 5 both give colour 1.
 	/// </summary>
 	public int GetColor() {
-		return color % 4;
+		return color % Defines.COLORSIZE;
 	}
 	
 	public void SetColor(int color) {

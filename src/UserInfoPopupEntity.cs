@@ -139,7 +139,7 @@ public class UserInfoPopupEntity : BasePopupEntity
 		spriteGage.localScale = new Vector3 (FoldValue, spriteGage.localScale.y, spriteGage.localScale.z);
 	}
         
-    IEnumerator SetExpUIAsync (long currentExp, long totalExp, float period = 2.0f) {
+    IEnumerator SetExpUIAsync (long currentExp, long totalExp, float period = Defines.TWEEN_DEFAULT_PERIOD) {
     
         // The tween starts from the exp where the current level begins, so the gauge fills from
         // empty up to currentExp.
@@ -177,7 +177,7 @@ public class UserInfoPopupEntity : BasePopupEntity
                 spriteUserIcon.MakePixelPerfect();
 
                 //achievemnet #31
-                Me.instance.SetCompeletedAchievement(31);
+                Me.instance.SetCompeletedAchievement((int)AchievementName.AVATAR);
 
                 //update achievement ui
                 SetAchievementStatusText();
@@ -216,7 +216,7 @@ public class UserInfoPopupEntity : BasePopupEntity
                 animation.Play("change");
 
                 //achievement #30
-                Me.instance.SetCompeletedAchievement(30);
+                Me.instance.SetCompeletedAchievement((int)AchievementName.WHO_ARE_YOU);
     
                 //update achievement ui
                 SetAchievementStatusText();
