@@ -24,7 +24,7 @@ public class AchievementPopupEntity : BasePopupEntity {
 	/// Maps bar position to achievement id: bar 4 shows achievement 10. The max achievement count
 	/// must not exceed this array's 34 entries, or the lookups below go out of range.
 	/// </summary>
-	private int[] exception = new int[]{0,1,2,3,6,7,8,9,10,11,17,18,19,20,22,24,25,26,27,28,29,30,31,32,33,34,39,40,42,43,45,46,47,49};
+	private int[] shownAchievements = new int[]{0,1,2,3,6,7,8,9,10,11,17,18,19,20,22,24,25,26,27,28,29,30,31,32,33,34,39,40,42,43,45,46,47,49};
 	
 	protected override void Awake(){
 		base.Awake();
@@ -47,8 +47,8 @@ public class AchievementPopupEntity : BasePopupEntity {
 
 		scrollAnimation = listTransform.GetComponent<Animation>();
 
-		// These lists hold bar positions, not achievement ids; go through exception[] to get the
-		// id.
+		// These lists hold bar positions, not achievement ids; shownAchievements maps a position to
+		// its id.
 		mCompletedAchievement = new List<int>();
 		mRemainingAchievement = new List<int>();
 		mAchievementBar = new List<GameObject>();
@@ -85,7 +85,7 @@ public class AchievementPopupEntity : BasePopupEntity {
 	{
 		int barNum = index;
 		// From here on index is the achievement id; barNum stays the bar position.
-		index = exception[index];
+		index = shownAchievements[index];
 		
 		Transform bar = mAchievementBar[barNum].transform;
 
@@ -133,7 +133,7 @@ public class AchievementPopupEntity : BasePopupEntity {
 
             // The name sets sort order if the grid sorts by name. Recent bars get "0"+i ("05"),
             // others i+10 ("15"), so recent ones always start with "0" and come first.
-            if (Me.instance.IsAchievementCompletedRecently(exception[index]))
+            if (Me.instance.IsAchievementCompletedRecently(shownAchievements[index]))
 			{
 				bar.gameObject.name = "0"+ barInfo[i];
 				newMark.gameObject.SetActive(true);
@@ -156,8 +156,7 @@ public class AchievementPopupEntity : BasePopupEntity {
 		// Appends without clearing. This relies on Clear() in DeactivateWithCallback, or a
 		// reopened popup would list each bar twice.
 		for(int i = 0; i <achievement_Size; i ++){
-			int index = i;
-			index = exception[index];
+			int index = shownAchievements[i];
 			if(Me.instance.IsAchievementCompleted (index)){
 				mCompletedAchievement.Add(i);
 			}else{

@@ -286,13 +286,6 @@ public class GameInfo
     
     public string GetAchievementIconName(int i)
     {
-        string tmp = string.Empty;
-        tmp += i.ToString() + " / ";
-        for(int n = 0; n < achievementInfo.iconName_list.Count; ++n)
-        {
-            tmp += achievementInfo.iconName_list[n].ToString() + " " ;
-        }
-        
         if(i < 0 || i >= (int)AchievementName.SIZE)
             return null;
         return achievementInfo.iconName_list[i];

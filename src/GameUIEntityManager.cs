@@ -126,12 +126,12 @@ public class GameUIEntityManager : UIEntityManager {
 		// Works in two steps: the effect panel opens first, and only when it closes does the
 		// result panel open. Closing that panel refreshes the labels and then restarts the stage.
 		PopupController.PopupCallback callback = delegate(string response, PopupParam popupParam) {
-			PopupController.PopupCallback mw = delegate(string r, PopupParam p) {
+			PopupController.PopupCallback resultCallback = delegate(string r, PopupParam p) {
 				UpdateUI ();
 				Restart();
 			};
 
-			PopupController.instance.Open("Result UI", popupInputParam, mw);
+			PopupController.instance.Open("Result UI", popupInputParam, resultCallback);
 		};
 		PopupController.instance.Open("Result Effect Panel", popupInputParam, callback);
 	}

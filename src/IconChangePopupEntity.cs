@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Popup that lets the player pick a profile icon: slot 1 is the default icon and slots 2 onward
-/// map in order to the achievement indices listed in exception.
+/// map in order to the achievement indices listed in iconAchievements.
 /// </summary>
 public class IconChangePopupEntity : BasePopupEntity
 {
@@ -15,7 +15,7 @@ public class IconChangePopupEntity : BasePopupEntity
 	/// Achievement indices offered as icons, in slot order; 37 entries, so LinkUI's loop reads
 	/// exactly this many.
 	/// </summary>
-	int[] exception = new int[]
+	int[] iconAchievements = new int[]
 	{
 		0, 1, 2, 3, 6, 7, 8, 9, 10, 11, 17, 18, 19, 20, 22, 24, 25,
 		26, 27, 28, 29, 30, 31, 32, 33, 34, 39, 40, 42, 43, 45, 46, 47, 49, 50, 51, 52	
@@ -72,11 +72,10 @@ public class IconChangePopupEntity : BasePopupEntity
 		// never locked.
 		AddIcons(0, (int)AchievementName.DEFAULT_ICON, "iconDefault", false);
 		iconSize = 37;
-		// iconSize must not exceed exception.Length (37), or exception[i] throws.
+		// iconSize must not exceed iconAchievements.Length (37), or iconAchievements[i] throws.
 		for (int i = 0; i < iconSize; i++)
 		{
-			int iconIndex = i;
-			iconIndex = exception[i];
+			int iconIndex = iconAchievements[i];
 			
 			string spriteName = GameInfo.instance.GetAchievementIconName(iconIndex);
 			bool isLocked = Me.instance.IsAchievementCompleted(iconIndex) ? false : true;

@@ -16,8 +16,7 @@ public class Packet
     
     public string Serialize()
     {
-        string to_return = Newtonsoft.Json.JsonConvert.SerializeObject(this);
-        return to_return;
+        return JsonConvert.SerializeObject(this);
     }
 
     public virtual Packet Initialize()

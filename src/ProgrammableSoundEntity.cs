@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// through SetClip.
 /// </summary>
 public class ProgrammableSoundEntity  :  BaseSoundEntity {
-    AudioClip audioSource;
+    AudioClip audioClip;
 
     //外部からデフォルト音源を変更する
     // このメソッドを外部から呼ぶ時、合成音源再生中であると、エラーが出るかもしれない
@@ -17,8 +17,8 @@ public class ProgrammableSoundEntity  :  BaseSoundEntity {
 
     protected void Awake() {
         soundSourceList = new List<AudioSource>();
-        AudioSource aa = gameObject.AddComponent<AudioSource>();
-        soundSourceList.Add(aa);
+        AudioSource source = gameObject.AddComponent<AudioSource>();
+        soundSourceList.Add(source);
         soundIndex = 0;
     }
 
@@ -31,16 +31,16 @@ public class ProgrammableSoundEntity  :  BaseSoundEntity {
 
     public override void Pause() {
         if (IsPlaying()) {
-            foreach (float i in soundIndexList) {
-                soundSourceList[(int)i].Pause();
+            foreach (int i in soundIndexList) {
+                soundSourceList[i].Pause();
             }
         }
     }
 
     public override void Stop() {
         if (IsPlaying()) {
-            foreach (float i in soundIndexList) {
-                soundSourceList[(int)i].Stop();
+            foreach (int i in soundIndexList) {
+                soundSourceList[i].Stop();
             }
         }
     }

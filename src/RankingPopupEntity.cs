@@ -141,7 +141,7 @@ public class RankingPopupEntity : BasePopupEntity
 
                 // Once the last row has risen above y = -221 the list is near its bottom, so the
                 // next page is asked for.
-                if (new Vector3(30, -221, 0).y < localPosition.y)
+                if (-221 < localPosition.y)
                 {
                     // With rankEnd at 19 and pages of 20 this asks for rows 20 to 39.
                     Refresh(currentLevelTap, currentLocaleTap, rankEnd + 1, rankEnd + refreshUserCount);

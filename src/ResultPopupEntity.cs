@@ -297,8 +297,7 @@ public class ResultPopupEntity : BasePopupEntity
 
         StageInfo currentPlayingStageInfo = popupParam.stageInfo;
 
-        double param = popupParam.currentTime;
-        long ms = Defines.TimeToMilliseconds(param);
+        long ms = Defines.TimeToMilliseconds(popupParam.currentTime);
 
         // Lap time is sent in milliseconds. The local stage record is updated only after this
         // request is issued and after UpdateUI has read the old times.

@@ -81,7 +81,7 @@ public class RumiCursorEntity : MonoBehaviour {
 	/// </summary>
 	private int						wasPressed;
 	private RumiSlotEntity			releasedSlot;
-	private int						dump;
+	private int						singleBlockIndex;
 	#endregion extra_Private Fields
 	
 	#region Private Method
@@ -275,7 +275,7 @@ public class RumiCursorEntity : MonoBehaviour {
 	 */
 	public RumiSlotEntity CheckAndGetBoundarySlot(RumiSlotEntity slot) {
 		Vector3 lp = GetCursorLocalPosition();
-		RumiSlotEntity ndivert = null;
+		RumiSlotEntity divertedSlot = null;
 		// Board edges come from slot (0,0) and the last slot, scaled by iPadScale to match cursor
 		// space.
 		Vector3 upSideSlotPos = GameEntityManager.instance.GetSlotLocalPosition(0,0);
@@ -284,29 +284,29 @@ public class RumiCursorEntity : MonoBehaviour {
 		int downSideSlotPosY = (int)(downSideSlotPos.y * GameEntityManager.instance.iPadScale);
 		int leftSideSlotPosX = (int)(upSideSlotPos.x * GameEntityManager.instance.iPadScale);
 		int rightSideSlotPosX = (int)(downSideSlotPos.x * GameEntityManager.instance.iPadScale);
-		int halfBlockHeight = (int)(GameEntityManager.instance.blockHeight/2);
-		int halfBlockWidth = (int)(GameEntityManager.instance.blockWidth/2);
+		int halfBlockHeight = GameEntityManager.instance.blockHeight/2;
+		int halfBlockWidth = GameEntityManager.instance.blockWidth/2;
 
 		//
 		// Check near boundary
 		//
 		if(lp.y > topSideSlotPosY + halfBlockHeight) {
-			ndivert = GameEntityManager.instance.GetNearestEmpty(slot.x, 0, true, 0);
+			divertedSlot = GameEntityManager.instance.GetNearestEmpty(slot.x, 0, true, 0);
 		}
 		else if(lp.y < downSideSlotPosY - halfBlockHeight){
-			ndivert = GameEntityManager.instance.GetNearestEmpty(slot.x, GameEntityManager.instance.ROW-1, false, 0);
+			divertedSlot = GameEntityManager.instance.GetNearestEmpty(slot.x, GameEntityManager.instance.ROW-1, false, 0);
 		}
 		//
 		// Check far boundary
 		//
 		else if(lp.x < leftSideSlotPosX-halfBlockWidth) {
-			ndivert = GameEntityManager.instance.GetNearestEmpty(0, slot.y, true, 0);
+			divertedSlot = GameEntityManager.instance.GetNearestEmpty(0, slot.y, true, 0);
 		}
 		else if (lp.x > rightSideSlotPosX+halfBlockWidth) {
-			ndivert = GameEntityManager.instance.GetNearestEmpty(GameEntityManager.instance.COLUMN-1, slot.y, true, 0);
+			divertedSlot = GameEntityManager.instance.GetNearestEmpty(GameEntityManager.instance.COLUMN-1, slot.y, true, 0);
 		}
 
-		return ndivert;
+		return divertedSlot;
 	}
 	public void PlaceSetsUsingITween(RumiSlotEntity slot) {
 		// leftSide and rightSide give the room needed on each side of the target slot, measured
@@ -355,7 +355,7 @@ public class RumiCursorEntity : MonoBehaviour {
 			return;
 		}
 
-		PlaceBlockUsingITween(dump, nearestSlot);
+		PlaceBlockUsingITween(singleBlockIndex, nearestSlot);
 	}
 
 	public void GrabSet(RumiSlotEntity slot) {
@@ -363,7 +363,7 @@ public class RumiCursorEntity : MonoBehaviour {
 		// drag into a whole-set drag.
 		if(IsDraging() == true && IsWaitingForSetDraging(slot) == true) {
 			// Puts the single tile back before the whole set around it is picked up.
-			slot.mBlock = mDraggedBlock[dump];
+			slot.mBlock = mDraggedBlock[singleBlockIndex];
 			NGUITools.AdjustDepth(slot.mBlock.gameObject, -100);
 
 
@@ -400,7 +400,7 @@ public class RumiCursorEntity : MonoBehaviour {
 			return;
 		}
 		
-		GrabBlock(dump, slot);
+		GrabBlock(singleBlockIndex, slot);
 		mBlocksOnITweenMove = mDraggedBlockCount = 1;
 		mLogicalCursorIndex = 0;
 	}
@@ -631,9 +631,7 @@ public class RumiCursorEntity : MonoBehaviour {
 	}
 	public float GetDistanceFromCursor(Vector3 localPos) {
 		Vector3 cursorPos = GetCursorLocalPosition();
-		var dis = GetDistanceBetweenPoints(localPos, cursorPos);
-
-		return dis;
+		return GetDistanceBetweenPoints(localPos, cursorPos);
 	}
 
 	public Vector3 GetCursorLocalPosition() {
@@ -648,7 +646,7 @@ public class RumiCursorEntity : MonoBehaviour {
 	#region public_static_method
 	// For Joker Block
 	public void SetJokerCursor() {
-		NGUITools.SetActiveChildren(mDraggedBlock[dump].gameObject, true);
+		NGUITools.SetActiveChildren(mDraggedBlock[singleBlockIndex].gameObject, true);
 	}
 	#endregion public_static_method
 }

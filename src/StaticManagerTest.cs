@@ -23,8 +23,7 @@ public class StaticManagerTest : BaseWidgetEntity
 
     public T Deserialize<T>(string jsonString) where T : GameStatus
     {
-        T outPut = JsonConvert.DeserializeObject<T>(jsonString);
-        return outPut;
+        return JsonConvert.DeserializeObject<T>(jsonString);
     }
 
     public static StaticManagerTest instance
@@ -44,9 +43,6 @@ public class StaticManagerTest : BaseWidgetEntity
 	// Use this for initialization
 	void Start () {
 		DontDestroyOnLoad(this.gameObject);
-
-        String directory = "Resources/JsonFiles/Status/";
-        string path = directory + "json.txt";
 
         // With no "idle" resource, a fresh status has isLoaded false, so the logo intro plays.
         TextAsset asset = (TextAsset)Resources.Load("idle");

@@ -132,7 +132,7 @@ public class UserInfoPopupEntity : BasePopupEntity
 		long requiredExpRemainder = currentUserExp - GameInfo.instance.GetLevelUpTotalExp(currentIQ - 1);
 		// If both totals are equal the span is 0, and the double division gives infinity or NaN
 		// instead of throwing.
-		float FoldValue = (float)((double)requiredExpRemainder / (double)requiredExp);
+		float FoldValue = (float)((double)requiredExpRemainder / requiredExp);
 		// SetExpUIAsync's update action replaces this text with "exp / total Exp" right after each
 		// call.
 		labelExp.text= string.Format("{0}%",(int)(FoldValue*100));
