@@ -208,7 +208,7 @@ public class GameController : BaseController {
         GameEntityManager.instance.Initialize(kubOnTable);
 
         TutorialManager.OnTutorialFinishDelegate	OnTutorialFinish;
-        if((Me.instance.currentTutorial == 1))
+        if(Me.instance.currentTutorial == 1)
         {
             OnTutorialFinish = new TutorialManager.OnTutorialFinishDelegate(	
                 ()=>{	SetBlockVisibility(true); 
