@@ -24,7 +24,7 @@ public class AchievementPopupEntity : BasePopupEntity {
 	/// Maps bar position to achievement id: bar 4 shows achievement 10. The max achievement count
 	/// must not exceed this array's 34 entries, or the lookups below go out of range.
 	/// </summary>
-	private int[] shownAchievements = new int[]{0,1,2,3,6,7,8,9,10,11,17,18,19,20,22,24,25,26,27,28,29,30,31,32,33,34,39,40,42,43,45,46,47,49};
+	internal static readonly int[] shownAchievements = new int[]{0,1,2,3,6,7,8,9,10,11,17,18,19,20,22,24,25,26,27,28,29,30,31,32,33,34,39,40,42,43,45,46,47,49};
 	
 	protected override void Awake(){
 		base.Awake();

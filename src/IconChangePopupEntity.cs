@@ -15,7 +15,7 @@ public class IconChangePopupEntity : BasePopupEntity
 	/// Achievement indices offered as icons, in slot order; 37 entries, so LinkUI's loop reads
 	/// exactly this many.
 	/// </summary>
-	int[] iconAchievements = new int[]
+	internal static readonly int[] iconAchievements = new int[]
 	{
 		0, 1, 2, 3, 6, 7, 8, 9, 10, 11, 17, 18, 19, 20, 22, 24, 25,
 		26, 27, 28, 29, 30, 31, 32, 33, 34, 39, 40, 42, 43, 45, 46, 47, 49, 50, 51, 52	

@@ -25,18 +25,6 @@ public class Me : SimpleUserInfo
     }
 
     /// <summary>
-    /// Achievement ids in the popups' order: the first Defines.ACHIEVEMENT_SIZE_FREE (34) are the
-    /// ones AchievementPopupEntity shows, and IconChangePopupEntity adds the three rewards.
-    /// </summary>
-    static readonly int[] iconAchievements = new int[]
-    {
-        0, 1, 2, 3, 6, 7, 8, 9, 10, 11, 17, 18, 19, 20, 22, 24, 25,
-        26, 27, 28, 29, 30, 31, 32, 33, 34, 39, 40, 42, 43, 45, 46, 47, 49, 50, 51, 52
-    };
-
-    static readonly int[] shownAchievements = iconAchievements.Take(Defines.ACHIEVEMENT_SIZE_FREE).ToArray();
-
-    /// <summary>
     /// Copies every saved value of info into this player.
     /// </summary>
     public void Load(SimpleUserInfo info)
@@ -87,7 +75,7 @@ public class Me : SimpleUserInfo
 
     public bool IsAnyAchievementRecentlyCompleted()
     {
-        return shownAchievements.Any(index => recentAchievementList[index]);
+        return AchievementPopupEntity.shownAchievements.Any(index => recentAchievementList[index]);
     }
 
     /// <summary>
@@ -110,7 +98,7 @@ public class Me : SimpleUserInfo
 
     public int GetCompleteAchievementCount()
     {
-        return shownAchievements.Count(index => completedAchievementList[index]);
+        return AchievementPopupEntity.shownAchievements.Count(index => completedAchievementList[index]);
     }
 
     public int GetMaxAchievementCount()
@@ -142,11 +130,11 @@ public class Me : SimpleUserInfo
 
     /// <summary>
     /// The icon's position in IconChangePopupEntity's list: 0 for the default icon, then one per
-    /// entry of iconAchievements.
+    /// entry of IconChangePopupEntity.iconAchievements.
     /// </summary>
     public int GetUserIconSieved()
     {
-        return Array.IndexOf(iconAchievements, iconIndex - 1) + 1;
+        return Array.IndexOf(IconChangePopupEntity.iconAchievements, iconIndex - 1) + 1;
     }
 
     #endregion
